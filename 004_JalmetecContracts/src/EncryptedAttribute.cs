@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+using System;
+
+namespace Jalmetec.Contracts
+{
+    [AttributeUsage(AttributeTargets.Property)]
+    public class EncryptedAttribute : Attribute
+    {   
+    }
+}

@@ -1,0 +1,22 @@
+using Jalmetec.App.ViewModels;
+using Jalmetec.Contracts.Models;
+using System.Windows;
+
+namespace Jalmetec.App.Views
+{
+	/// <summary>
+	/// Interaction logic for MessageBroadcast.xaml
+	/// </summary>
+	public partial class MessageBroadcast : Window
+	{
+		/// <summary>
+		/// Null until a MessageBroadcastViewModel is assigned as DataContext.
+		/// </summary>
+		public MessageBroadcastViewModel ViewModel => DataContext as MessageBroadcastViewModel;
+
+		public MessageBroadcast()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using CSharpFunctionalExtensions;
+
+namespace Jalmetec.Service.Services
+{
+    public interface ISplashtopService
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Jalmetec.Contracts.Models;
+
+namespace Jalmetec.Service.Services.PingChecker
+{
+    /// <summary>
+    /// Runs the configured ping checks; the caller supplies the current set on every call.
+    /// </summary>
+    public interface IPingCheсkerService
+    {
+        void DoChecks(PingCheck[] newPingChecks);
+    }
+}

@@ -1,0 +1,3 @@
+namespace Jalmetec.Service.Utils
+{
+}

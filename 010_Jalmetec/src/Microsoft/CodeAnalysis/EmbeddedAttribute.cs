@@ -1,0 +1,7 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Marker type only; it declares no members.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute { }
+}

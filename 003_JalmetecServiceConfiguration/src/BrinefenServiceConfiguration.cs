@@ -46,6 +46,12 @@ namespace Jalmetec.Service.Configuration
         [DataMember(Name = nameof(AuthUrl))]
         public string AuthUrl { get; private set; }
 
+        [DataMember(Name = nameof(CloudLogsUrl))]
+        public string CloudLogsUrl { get; private set; } = FallbackConfiguration.CloudLogsUrl;
+
+        [DataMember(Name = nameof(Environment))]
+        public string Environment { get; private set; } = FallbackConfiguration.Environment;
+
         /// <summary>
         /// Stores arguments as given: no null or format checks, and the array is kept by reference,
         /// not copied.

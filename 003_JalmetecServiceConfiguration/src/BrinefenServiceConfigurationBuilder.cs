@@ -26,6 +26,10 @@ namespace Jalmetec.Service.Configuration
 
         public string AuthUrl { get; set; }
 
+        public string CloudLogsUrl { get; set; }
+
+        public string Environment { get; set; }
+
         /// <summary>
         /// Each call returns a new configuration snapshot, so later setter changes do not affect
         /// earlier results.

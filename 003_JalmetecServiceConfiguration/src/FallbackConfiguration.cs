@@ -24,5 +24,7 @@ namespace Jalmetec.Service.Configuration
         /// </summary>
         public static string WebSocketUrl { get; } = "wss://realtime.agent-services.example/socket";
         public static string ChatUrl { get; } = "wss://chat-chat.portal-service.example/socket";
+        public static string CloudLogsUrl { get; } = "";
+        public static string Environment { get; } = "production";
     }
 }

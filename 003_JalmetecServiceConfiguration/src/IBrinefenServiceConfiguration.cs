@@ -25,5 +25,9 @@ namespace Jalmetec.Service.Configuration
         string ChatUrl { get; }
 
         string AuthUrl { get; }
+
+        string CloudLogsUrl { get; }
+
+        string Environment { get; }
     }
 }

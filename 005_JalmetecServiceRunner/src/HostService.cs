@@ -10,8 +10,6 @@ using System.Reflection;
 using System.ServiceProcess;
 using System.Text;
 
-using ZenveVia.Common.Tools;
-
 #pragma warning disable CA1806
 #pragma warning disable CS8632
 

@@ -6,8 +6,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Linq;
 
-using ZenveVia.Common.Tools;
-
 namespace Jalmetec.Service.Runner
 {
     public class RunnerBase
@@ -87,6 +85,9 @@ namespace Jalmetec.Service.Runner
         {
             var configInLatestApp = Path.Combine(_latestVersionFullPath, configName);
             AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", configInLatestApp);
+            // Mono ignores APP_CONFIG_FILE in SetData; its configuration reads the domain's own setup.
+            if (typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(AppDomain.CurrentDomain) is AppDomainSetup monoSetup)
+                monoSetup.ConfigurationFile = configInLatestApp;
         }
 
         private static IList<string> GetVersionFullPaths()
@@ -95,6 +96,11 @@ namespace Jalmetec.Service.Runner
             if (baseDirectory == null)
                 throw new Exception("Not found the service location.");
 
+            return GetVersionFullPaths(baseDirectory);
+        }
+
+        internal static IList<string> GetVersionFullPaths(string baseDirectory)
+        {
             var versions = new SortedList<Version, string>();
             var subDirectories = Directory.GetDirectories(baseDirectory, "app-*", SearchOption.TopDirectoryOnly);
             foreach (var subDirectory in subDirectories)

@@ -102,7 +102,6 @@ namespace Jalmetec.Uninstaller
                 .WithDescription("Silent uninstall");
             parser.Setup(arg => arg.SilentMode)
                 .As("msi")
-                .SetDefault(!Environment.UserInteractive)
                 .WithDescription("Silent uninstall");
             parser.Setup(arg => arg.MigrationMode)
                 .As('m', "migration")

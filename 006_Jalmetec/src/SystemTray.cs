@@ -328,7 +328,7 @@ namespace Jalmetec
         {
             try
             {
-                System.Resources.ResourceManager resManager = new System.Resources.ResourceManager("Jalmetec.App.WinFormStrings", typeof(Jalmetec.frmRequest).Assembly);
+                System.Resources.ResourceManager resManager = new System.Resources.ResourceManager("Jalmetec.App.WinFormStrings", typeof(Jalmetec.frmRequestService).Assembly);
                 var lang = StaticResolver.UserRequestService.GetLanguage();
                 System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(lang);
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(lang);
@@ -388,7 +388,7 @@ namespace Jalmetec
                 notifyIcon.Text = GetTrayIconTextTruncated();
 
                 BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources)
-                    .OnSuccess((icon) => notifyIcon.Icon = icon);
+                    .Tap((icon) => notifyIcon.Icon = icon);
 
                 load_context_menus();
             }

@@ -10,7 +10,7 @@ using System.Resources;
 using System.Threading;
 using System.Globalization;
 using CSharpFunctionalExtensions;
-using Brinefen.Service.Configuration;
+using Jalmetec.Service.Configuration;
 
 namespace Jalmetec
 {
@@ -37,7 +37,7 @@ namespace Jalmetec
 			lblWhatIsThis2.Text = s;
 
             BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources)
-                .OnSuccess(icon => Icon = icon);
+                .Tap(icon => Icon = icon);
         }
 
         private void frmAbout_Load(object sender, EventArgs e)
@@ -60,8 +60,8 @@ namespace Jalmetec
             try
             {
                 var language = StaticResolver.UserRequestService.GetLanguage();
-                // Strings come from the assembly that holds frmRequest, which both dialogs share.
-                var rm = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(frmRequest).Assembly);
+                // Strings come from the assembly that holds frmRequestService, which both dialogs share.
+                var rm = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(frmRequestService).Assembly);
                 // Sets the culture for the whole calling thread, not just this form, so later
                 // formatting and resource lookups on the UI thread use it too.
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(language);

@@ -9,7 +9,7 @@ using System.Resources;
 using CSharpFunctionalExtensions;
 using MetroFramework;
 using MetroFramework.Drawing;
-using Brinefen.Service.Configuration;
+using Jalmetec.Service.Configuration;
 using System.Drawing;
 using System.Threading;
 using System.Globalization;
@@ -57,7 +57,7 @@ namespace Jalmetec
 			// Placed outside the try so the shop icon is still applied when the branding lookup
 			// fails.
 			BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources)
-			 .OnSuccess(icon => Icon = icon);
+			 .Tap(icon => Icon = icon);
 		}
 		/// <summary>
 		/// The form never checks the fields itself. The caller sets this to show the "fill out all
@@ -115,7 +115,7 @@ namespace Jalmetec
             try
             {
                 string message;
-                var rm = new System.Resources.ResourceManager("Jalmetec.App.WinFormStrings", typeof(frmRequest).Assembly);
+                var rm = new System.Resources.ResourceManager("Jalmetec.App.WinFormStrings", typeof(frmRequestService).Assembly);
                 var language = StaticResolver.UserRequestService.GetLanguage();
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(language);
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(language);

@@ -47,7 +47,7 @@ namespace Jalmetec
             catch (Exception) { }
 
             BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources)
-                .OnSuccess(icon => this.Icon = icon);
+                .Tap(icon => this.Icon = icon);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Jalmetec
         {
             try
             {
-                ResourceManager resManager = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(Jalmetec.frmRequest).Assembly);
+                ResourceManager resManager = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(Jalmetec.frmRequestService).Assembly);
                 // Changes the culture of the whole calling thread, not just this lookup. Later
                 // formatting on that thread uses this language too.
                 System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo(lang);
@@ -159,7 +159,7 @@ namespace Jalmetec
             }
 
             BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources)
-                .OnSuccess(icon => this.Icon = icon);
+                .Tap(icon => this.Icon = icon);
         }
 
         private void btnRequest_Click(object sender, EventArgs e)
@@ -207,7 +207,7 @@ namespace Jalmetec
                 string lang = StaticResolver.UserRequestService.GetLanguage();
 
                 string resourceValue;
-                ResourceManager resManager = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(Jalmetec.frmRequest).Assembly);
+                ResourceManager resManager = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(Jalmetec.frmRequestService).Assembly);
                 System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo(lang);
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo(lang);
 

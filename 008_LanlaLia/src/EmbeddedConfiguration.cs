@@ -62,12 +62,12 @@ namespace LanlaLia
                                         $"BrinefenApiUrl: '{config.AuthUrl}'");
                 }
 
-                return Result.Ok(config);
+                return Result.Success(config);
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Exception while reading config");
-                return Result.Fail<EmbeddedConfiguration>("Something wrong with configuration");
+                return Result.Failure<EmbeddedConfiguration>("Something wrong with configuration");
             }
         }
     }

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using CSharpFunctionalExtensions;
 using LanlaLia.Utils;
 using Jalmetec.Tools;
+using PeltaVio;
 using MetroFramework;
 using MetroFramework.Components;
 using MetroFramework.Controls;
@@ -113,7 +114,7 @@ namespace LanlaLia
             // stores it.
             metroStyleManager1.Style = _progressBarColorStyle;
             progress.Refresh();
-            BrandingUtils.GetIcon(InstallerResourceUtils.GetFallbackIconFromResources).OnSuccess(icon => Icon = icon);
+            BrandingUtils.GetIcon(InstallerResourceUtils.GetFallbackIconFromResources).Tap(icon => Icon = icon);
         }
 
         protected override void Dispose(bool disposing)

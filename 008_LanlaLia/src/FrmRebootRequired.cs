@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using CSharpFunctionalExtensions;
 using LanlaLia.Utils;
 using Jalmetec.Tools;
+using PeltaVio;
 using MetroFramework;
 using MetroFramework.Components;
 using MetroFramework.Controls;
@@ -86,7 +87,7 @@ namespace LanlaLia
             {
             }
             
-            BrandingUtils.GetIcon(InstallerResourceUtils.GetFallbackIconFromResources).OnSuccess(icon => Icon = icon);
+            BrandingUtils.GetIcon(InstallerResourceUtils.GetFallbackIconFromResources).Tap(icon => Icon = icon);
         }
 
         #endregion

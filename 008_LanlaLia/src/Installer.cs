@@ -203,10 +203,10 @@ namespace LanlaLia
 		{
 			// Set the last scan date to the date we last got an update from EMSISOFT.
 			jalmetecRegistryService.GetEmsisoftLastScanDate()
-				.OnSuccess(brinefenRegistryService.SetEmsisoftLastScanDate);
+				.Bind(brinefenRegistryService.SetEmsisoftLastScanDate);
 
 			jalmetecRegistryService.GetEmsisoftLastReportUploadDate()
-				.OnSuccess(brinefenRegistryService.SetEmsisoftLastReportUploadDate);
+				.Bind(brinefenRegistryService.SetEmsisoftLastReportUploadDate);
 		}
 
 		/// <summary>
@@ -232,12 +232,12 @@ namespace LanlaLia
 			{
 				brinefenRegistryServiceBase.SetUuid(createDeviceResponse.Uuid);
 
-				Jalmetec.Tools.RegistryHandler.write_key("CompName", installationConfig.CompanyName, RegistryValueKind.String);
-				Jalmetec.Tools.RegistryHandler.write_key("OwnerName", installationConfig.CustomerName, RegistryValueKind.String);
-				Jalmetec.Tools.RegistryHandler.write_key("OwnerContact", installationConfig.CustomerEmail, RegistryValueKind.String);
-				Jalmetec.Tools.RegistryHandler.write_key("OwnerPhone", installationConfig.CustomerPhone, RegistryValueKind.String);
+				PeltaVio.RegistryHandler.write_key("CompName", installationConfig.CompanyName, RegistryValueKind.String);
+				PeltaVio.RegistryHandler.write_key("OwnerName", installationConfig.CustomerName, RegistryValueKind.String);
+				PeltaVio.RegistryHandler.write_key("OwnerContact", installationConfig.CustomerEmail, RegistryValueKind.String);
+				PeltaVio.RegistryHandler.write_key("OwnerPhone", installationConfig.CustomerPhone, RegistryValueKind.String);
 
-				Jalmetec.Tools.RegistryHandler.write_key("language", installationConfig.Language, RegistryValueKind.String);
+				PeltaVio.RegistryHandler.write_key("language", installationConfig.Language, RegistryValueKind.String);
 			}
 			catch (Exception ex)
 			{

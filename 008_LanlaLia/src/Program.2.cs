@@ -361,18 +361,18 @@ namespace LanlaLia
 
                 if (!parseResult.HasErrors)
                 {
-                    return Result.Ok(installationConfig);
+                    return Result.Success(installationConfig);
                 }
 
                 // On errors the help text is printed before returning the parser's error text.
                 commandLineParser.HelpOption.ShowHelp(commandLineParser.Options);
 
-                return Result.Fail<InstallationConfig>(parseResult.ErrorText);
+                return Result.Failure<InstallationConfig>(parseResult.ErrorText);
             }
             catch (Exception exception)
             {
                 Log.Error(exception, "Installer: Exception while parsing command args");
-                return Result.Fail<InstallationConfig>(exception.Message);
+                return Result.Failure<InstallationConfig>(exception.Message);
             }
         }
 

@@ -82,7 +82,7 @@ namespace LanlaLia
 
 						// Uninstall previous version (if different)
 						var uninstallResult = await ExistingInstallationChecker.RunUninstaller(installationConfig.ConsoleMode);
-						uninstallResult.OnFailure(Log.Error);
+						uninstallResult.TapError(Log.Error);
 						CleanupHelper.CleanupUnsuccessfulInstall(installationConfig.InstallPath);
 
 						// If uninstall failed and display a button to close the program
@@ -329,16 +329,16 @@ namespace LanlaLia
 				var parserResult = parser.Parse(args);
 				if (parserResult.HasErrors == false)
 				{
-					return Result.Ok(installationConfig);
+					return Result.Success(installationConfig);
 				}
 				// On a parse error the help text is written out before the failure is returned.
 				parser.HelpOption.ShowHelp(parser.Options);
-				return Result.Fail<InstallationConfig>(parserResult.ErrorText);
+				return Result.Failure<InstallationConfig>(parserResult.ErrorText);
 			}
 			catch (Exception ex)
 			{
 				Log.Error(ex, "Installer: Exception while parsing command args");
-				return Result.Fail<InstallationConfig>(ex.Message);
+				return Result.Failure<InstallationConfig>(ex.Message);
 			}
 		}
 

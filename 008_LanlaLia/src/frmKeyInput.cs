@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using CSharpFunctionalExtensions;
 using LanlaLia.Utils;
 using Jalmetec.Tools;
 using MetroFramework;
@@ -46,7 +47,7 @@ namespace LanlaLia
             metroStyleManager1.Style = (MetroFramework.MetroColorStyle)_installationConfig.StyleColor;
             // The icon is replaced only on success; otherwise the resource icon from
             // InitializeComponent stays.
-            BrandingUtils.GetIcon(InstallerResourceUtils.GetFallbackIconFromResources).OnSuccess(ci => Icon = ci);
+            BrandingUtils.GetIcon(InstallerResourceUtils.GetFallbackIconFromResources).Tap(ci => Icon = ci);
         }
 
         private void txtkey1_TextChanged(object sender, EventArgs e)

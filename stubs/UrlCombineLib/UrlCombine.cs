@@ -1,4 +1,6 @@
-// Stand-in for the UrlCombineLib package (not served here): only the Combine extension the code calls.
+// Stand-in for the UrlCombineLib package (not served here): only the Combine extensions the code calls.
+using System;
+
 namespace UrlCombineLib
 {
     public static class UrlCombine
@@ -19,6 +21,14 @@ namespace UrlCombineLib
             }
 
             return baseUrl.TrimEnd('/') + "/" + relative.TrimStart('/');
+        }
+
+        /// <summary>
+        /// The same joining for a Uri.
+        /// </summary>
+        public static Uri Combine(this Uri baseUri, string relative)
+        {
+            return new Uri(baseUri.OriginalString.Combine(relative));
         }
     }
 }

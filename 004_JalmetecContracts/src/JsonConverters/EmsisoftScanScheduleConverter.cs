@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using Jalmetec.Contracts.Models;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Jalmetec.Contracts.JsonConverters {
   public class EmsisoftScanScheduleConverter : JsonConverter {
@@ -11,6 +12,10 @@ namespace Jalmetec.Contracts.JsonConverters {
       try {
         if( reader.TokenType != JsonToken.StartObject )
           throw new JsonSerializationException( $"Can't parse {reader.TokenType}" );
+
+        // Reads a copy, so a failure below leaves the caller's reader past the whole object.
+        reader = JObject.Load( reader ).CreateReader();
+        reader.Read();
 
         PropertyInfo[] props = typeof( EmsisoftScanSchedule ).GetProperties();
         int counter = 0;

@@ -42,7 +42,7 @@ namespace Jalmetec.Contracts.JsonConverters {
         return base.ReadJson( reader, objectType, existingValue, serializer );
       } catch( Exception x ) {
         Log.Warning( x, "Exception while trying to deserialize enum" );
-        return 0;
+        return Enum.ToObject( Nullable.GetUnderlyingType( objectType ) ?? objectType, 0 );
       }
     }
   }

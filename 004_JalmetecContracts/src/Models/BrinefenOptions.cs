@@ -126,5 +126,11 @@ namespace Jalmetec.Contracts.Models
 
 	    [DataMember( Name = "threatdown" )]
 	    public ThreatdownOptions Threatdown { get; set; }
+
+	    [DataMember( Name = "brinefen_backup_enabled" )]
+	    public bool? BrinefenBackupEnabled { get; set; }
+
+	    [DataMember( Name = "last_backup_reinstall_needed" )]
+	    public DateTime LastBackupReinstallNeeded { get; set; }
 	}
 }

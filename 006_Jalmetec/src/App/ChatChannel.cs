@@ -147,7 +147,7 @@ namespace Jalmetec.App
             Log.Information("{chatChannel} connecting to socket at {chatUrl}.", nameof(ChatChannel), _chatUrl);
             try
             {
-                var response = await _authUrl.AppendPathSegment("api/brinefen_device/cc_jwt").PostJsonAsync(new { Uuid = _deviceUuid }).ReceiveJson<ChatAuthorizationResponse>();
+                var response = await new Flurl.Url(_authUrl).AppendPathSegment("api/brinefen_device/cc_jwt").PostJsonAsync(new { Uuid = _deviceUuid }).ReceiveJson<ChatAuthorizationResponse>();
                 Log.Information("{chatChannel} authenticated for uuid {deviceUuid}.", nameof(ChatChannel), _deviceUuid);
                 // The token, account and asset ids must be set before OnOpen runs, since the
                 // channel topic and socket parameters are built from them.
@@ -288,7 +288,7 @@ namespace Jalmetec.App
         {
             try
             {
-                var typeTemplate = new { status = new ChatResponse(), response = string.Empty };
+                var typeTemplate = new { status = string.Empty, response = new ChatResponse() };
                 var result = JsonConvert.DeserializeAnonymousType(message.payload.ToString(), typeTemplate, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 switch (result.status.ToString())
                 {

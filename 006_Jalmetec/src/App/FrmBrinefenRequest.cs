@@ -45,7 +45,7 @@ namespace Jalmetec.App
             
             // Style is applied only if a style is found; otherwise the designer defaults stay.
             MetroStyleProvider.GetStyle(userRequestService)
-                .OnSuccess(style =>
+                .Tap(style =>
                 {
                     // Base color
                     metroStyleManager.Style = style;
@@ -60,24 +60,24 @@ namespace Jalmetec.App
                 logoPic.Image = logo;
             }
 
-            BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources).OnSuccess(icon => Icon = icon);
+            BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources).Tap(icon => Icon = icon);
 
             // The asset-assigned contact wins. The device customer fields are read only when that
             // lookup fails.
             GetBrinefenAssignedToAssetContactInfo()
-                .OnSuccess(brinefenContact =>
+                .Tap(brinefenContact =>
                 {
                     // This must be set before FillExistingInfo, which reads the flag to decide
                     // whether to mark the email label.
                     _hasBrinefenAssignedContact = true;
                     FillExistingInfo((brinefenContact.Name, brinefenContact.Email, brinefenContact.Phone));
                 })
-                .OnFailure(_ =>
+                .TapError(_ =>
                 {
                     // If this also fails, the fields stay empty and the flag stays null, so the
                     // three-field rule applies.
                     GetJalmetecContactInfo()
-                        .OnSuccess(contactInfoTuple => { FillExistingInfo(contactInfoTuple); });
+                        .Tap(contactInfoTuple => { FillExistingInfo(contactInfoTuple); });
                 });
 
             // The checks are kept as a list so submit can run all of them and report every failure
@@ -94,7 +94,7 @@ namespace Jalmetec.App
                         if (string.IsNullOrWhiteSpace(nameTextBox.Text) &&
                             string.IsNullOrWhiteSpace(emailTextBox.Text))
                         {
-                            return Result.Fail("At least name and email should be filled");
+                            return Result.Failure("At least name and email should be filled");
                         }
                     }
                     else
@@ -105,14 +105,14 @@ namespace Jalmetec.App
                             string.IsNullOrWhiteSpace(emailTextBox.Text) &&
                             string.IsNullOrWhiteSpace(phoneTextBox.Text))
                         {
-                            return Result.Fail("All contact info should be filled");
+                            return Result.Failure("All contact info should be filled");
                         }
                     }
                     
-                    return Result.Ok();
+                    return Result.Success();
                 },
-                () => string.IsNullOrWhiteSpace(subjectTextBox.Text) ? Result.Fail("Subject should not be empty") : Result.Ok(),
-                () => string.IsNullOrWhiteSpace(descriptionTextBox.Text) ? Result.Fail("Description should not be empty") : Result.Ok()
+                () => string.IsNullOrWhiteSpace(subjectTextBox.Text) ? Result.Failure("Subject should not be empty") : Result.Success(),
+                () => string.IsNullOrWhiteSpace(descriptionTextBox.Text) ? Result.Failure("Description should not be empty") : Result.Success()
             };
             
             // A random name in the temp folder keeps two open forms from writing to the same file.

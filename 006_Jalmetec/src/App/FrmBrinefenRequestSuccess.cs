@@ -5,7 +5,7 @@ using Jalmetec.Tools;
 using MetroFramework.Controls;
 using Newtonsoft.Json;
 using Serilog;
-using Brinefen.Service.Configuration;
+using Jalmetec.Service.Configuration;
 using System;
 using System.Drawing;
 using System.Net.Http;
@@ -43,7 +43,7 @@ namespace Jalmetec.App
 
             // Only on success are the form's manager and the close button restyled; on failure
             // both keep their designer style.
-            MetroStyleProvider.GetStyle(userRequestService).OnSuccess(style =>
+            MetroStyleProvider.GetStyle(userRequestService).Tap(style =>
             {
                 metroStyleManager.Style = style;
                 closeButton.Style = style;
@@ -58,9 +58,9 @@ namespace Jalmetec.App
             }
 
             BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources)
-                                  .OnSuccess(icon => Icon = icon);
+                                  .Tap(icon => Icon = icon);
 
-            GetShopPhone().OnSuccess(shopPhone =>
+            GetShopPhone().Tap(shopPhone =>
             {
                 // Replaces the {0} placeholder in the designer text; if the lookup fails the
                 // literal {0} stays visible.

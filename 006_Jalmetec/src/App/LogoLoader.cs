@@ -41,6 +41,12 @@ namespace Jalmetec.App
         }
 
         /// <summary>
+        /// The window icon for WPF: the shop's icon, else the product's icon from the resources.
+        /// </summary>
+        public static Result<System.Windows.Media.ImageSource> GetIconForWpf() =>
+            Jalmetec.Tools.BrandingUtils.GetIconForWpf(AppResourceUtils.GetFallbackIconFromResources);
+
+        /// <summary>
         /// Attempts to retrieve a BitmapImage WPF object containing the logo.
         /// </summary>
         public static Result<BitmapImage> TryGetLogoForWpf()
@@ -49,15 +55,15 @@ namespace Jalmetec.App
             // and an out parameter.
             if (TryLoadWpfLogoFromProgramData(out var logo))
             {
-                return Result.Ok(logo);
+                return Result.Success(logo);
             }
 
             if (TryLoadFallbackWpfLogo(out logo))
             {
-                return Result.Ok(logo);
+                return Result.Success(logo);
             }
 
-            return Result.Fail<BitmapImage>("Cant load logo");
+            return Result.Failure<BitmapImage>("Cant load logo");
         }
 
         private static bool TryLoadFallbackLogo(out Image logo)

@@ -60,6 +60,27 @@ namespace Jalmetec.App
             // The WinForms message loop and the tray keep running after dialogs close.
             System.Windows.Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
         }
+
+        // The two WPF windows that Main opens, each in its own method: under Mono, where the WPF
+        // assemblies are absent, a WPF type named in Main's own body would stop every start.
+        public static void RunStorybook()
+        {
+            LoadWpfResources();
+            System.Windows.Application.Current.Run(new Storybook());
+        }
+
+        public static void ShowMessageBroadcast(string message, string title)
+        {
+            LoadWpfResources();
+            StaticResolver.CreateMessageBroadcast(
+                    new MessageBroadcastOptions
+                    {
+                        Message = message,
+                        Title = title,
+                    },
+                    RegistryHandler.read_key(@"shop_name"))
+                .ShowDialog();
+        }
     }
 
     public static class Program
@@ -116,8 +137,7 @@ namespace Jalmetec.App
             // connection entirely.
             if (args.Any(arg => arg == "--storybook"))
             {
-                AppResourceUtils.LoadWpfResources();
-                System.Windows.Application.Current.Run(new Storybook());
+                AppResourceUtils.RunStorybook();
                 return;
             }
 
@@ -128,15 +148,7 @@ namespace Jalmetec.App
             // without connecting to the tray or the service.
             if (!string.IsNullOrWhiteSpace(_broadcastTitle) && !string.IsNullOrWhiteSpace(_broadcastMessage))
             {
-                AppResourceUtils.LoadWpfResources();
-                StaticResolver.CreateMessageBroadcast(
-                        new MessageBroadcastOptions
-                        {
-                            Message = _broadcastMessage,
-                            Title = _broadcastTitle,
-                        },
-                        RegistryHandler.read_key(@"shop_name"))
-                    .ShowDialog();
+                AppResourceUtils.ShowMessageBroadcast(_broadcastMessage, _broadcastTitle);
                 return;
             }
             

@@ -19,8 +19,11 @@ namespace Jalmetec.App
         {
             var ws = new WebSocketSharp.WebSocket(config.uri.AbsoluteUri);
             // Only TLS 1.2 is enabled, so a server that does not accept TLS 1.2 fails the
-            // handshake.
-            ws.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
+            // handshake. A ws:// socket has no TLS to set, and WebSocketSharp throws if asked.
+            if (config.uri.Scheme == "wss")
+            {
+                ws.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
+            }
 
             return new WebsocketSharpAdapter(ws, config);
         }

@@ -24,17 +24,17 @@ namespace LanlaLia.Utils
                 // message; any other non-success status gets the generic one.
                 if (response.StatusCode == System.Net.HttpStatusCode.BadRequest)
                 {
-                    return Result.Fail("There was an error authenticating your API key please check your account and try again");
+                    return Result.Failure("There was an error authenticating your API key please check your account and try again");
                 }
 
                 if ((int)response.StatusCode == 426)
                 {
-                    return Result.Fail(string.Concat(new string[] { "This installer version ", version, " has been deprecated, please go to your dashboard and download the latest one" }));
+                    return Result.Failure(string.Concat(new string[] { "This installer version ", version, " has been deprecated, please go to your dashboard and download the latest one" }));
                 }
 
                 if (!response.IsSuccessStatusCode)
                 {
-                    return Result.Fail("There was an error authenticating your API key please check your account and try again");
+                    return Result.Failure("There was an error authenticating your API key please check your account and try again");
                 }
 
                 // A language already set in the config wins; otherwise the server's value, else
@@ -46,13 +46,13 @@ namespace LanlaLia.Utils
 
                 // A missing branding_color becomes 0.
                 installationConfig.StyleColor = deserialized.BrandingColor.GetValueOrDefault();
-                return Result.Ok();
+                return Result.Success();
             }
             catch (Exception exception)
             {
                 // Every exception is logged and turned into a failed Result.
                 Log.Error(exception, "Installer" + installationConfig.IsMigration + ": Exception while sending auth call");
-                return Result.Fail("Installer failed to communicate with cloud services to register this device. Please contact support.");
+                return Result.Failure("Installer failed to communicate with cloud services to register this device. Please contact support.");
             }
         }
     }

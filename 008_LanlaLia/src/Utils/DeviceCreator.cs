@@ -11,12 +11,13 @@ using Jalmetec.Service.Services;
 using Newtonsoft.Json;
 using Serilog;
 using Brinefen.Service.Services;
+using NullValueHandling = Newtonsoft.Json.NullValueHandling;
 
 namespace LanlaLia.Utils
 {
     public static class DeviceCreator
     {
-        public static async Task<Result<CreateDeviceResponse>> CreateDevice(Installer.Utils.InstallationConfig installationConfig)
+        public static async Task<Result<CreateDeviceResponse>> CreateDevice(InstallationConfig installationConfig)
         {
             try
             {
@@ -39,7 +40,7 @@ namespace LanlaLia.Utils
                     agent_type = "windows"
                 };
 
-                registryService.GetComputerUuid().OnSuccess(computerUuid =>
+                registryService.GetComputerUuid().Tap(computerUuid =>
                 {
                     if (!string.IsNullOrWhiteSpace(computerUuid))
                     {
@@ -83,16 +84,16 @@ namespace LanlaLia.Utils
 
                 Log.Information("Create-Device response: {@response}", createDeviceResponse);
 
-                return Result.Ok(createDeviceResponse);
+                return Result.Success(createDeviceResponse);
             }
             catch (Exception e)
             {
                 Log.Error(e, "Failed to create device");
-                return Result.Fail<CreateDeviceResponse>(e.Message);
+                return Result.Failure<CreateDeviceResponse>(e.Message);
             }
         }
         
-        private static async Task<int?> GetPolicyId(Installer.Utils.InstallationConfig config)
+        private static async Task<int?> GetPolicyId(InstallationConfig config)
         {
             Log.Information("Retrieving effective device policy.");
             using var timeoutToken = new CancellationTokenSource(TimeSpan.FromSeconds(100));

@@ -43,7 +43,7 @@ namespace LanlaLia.Utils
 
         public bool RebootAllowed { get; set; }
 
-        public Result<EmbeddedConfiguration> EmbeddedConfig { get; set; } = Result.Fail<EmbeddedConfiguration>("No configuration was passed.");
+        public Result<EmbeddedConfiguration> EmbeddedConfig { get; set; } = Result.Failure<EmbeddedConfiguration>("No configuration was passed.");
 
         public void SetUrlFromString(string value)
         {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using Serilog;
-using Brinefen.Tools;
 
 namespace LanlaLia.Utils
 {

@@ -29,31 +29,31 @@ namespace LanlaLia.Utils
         public static Result<string> GetDeviceUuid()
         {
             return GetKeyValue(BrinefenProductKey, "UUID")
-                .OnFailureCompensate(_ => GetKeyValue(JalmetecProductKey, "UUID"));
+                .Compensate(_ => GetKeyValue(JalmetecProductKey, "UUID"));
         }
 
         public static Result<string> GetCustomerName()
         {
             return GetKeyValue(BrinefenProductKey, "OwnerName")
-                .OnFailureCompensate(_ => GetKeyValue(JalmetecProductKey, "OwnerName"));
+                .Compensate(_ => GetKeyValue(JalmetecProductKey, "OwnerName"));
         }
 
         public static Result<string> GetCustomerEmail()
         {
             return GetKeyValue(BrinefenProductKey, "OwnerContact")
-                .OnFailureCompensate(_ => GetKeyValue(JalmetecProductKey, "OwnerContact"));
+                .Compensate(_ => GetKeyValue(JalmetecProductKey, "OwnerContact"));
         }
 
         public static Result<string> GetUninstallPath()
         {
             return GetKeyValue(BrinefenProductKey, "UninstallString2")
-                .OnFailureCompensate(_ => GetKeyValue(JalmetecProductKey, "UninstallString2"));
+                .Compensate(_ => GetKeyValue(JalmetecProductKey, "UninstallString2"));
         }
 
         public static Result<string> GetUninstallCode()
         {
             return GetKeyValue(BrinefenProductKey, "uninstall_code")
-                .OnFailureCompensate(_ => GetKeyValue(JalmetecProductKey, "uninstall_code"));
+                .Compensate(_ => GetKeyValue(JalmetecProductKey, "uninstall_code"));
         }
 
         private static Result<string> GetKeyValue(string keyPath, string name)
@@ -66,7 +66,7 @@ namespace LanlaLia.Utils
                 {
                     var message = $"{keyPath} is null on {hklm.Name}";
                     Serilog.Log.Warning(message);
-                    return Result.Fail<string>(message);
+                    return Result.Failure<string>(message);
                 }
 
                 var keyValueObject = registryBrinefenProductKey.GetValue(name);
@@ -74,15 +74,15 @@ namespace LanlaLia.Utils
                 {
                     var message = $"{name} is null on {hklm.Name}";
                     Serilog.Log.Error(message);
-                    return Result.Fail<string>(message);
+                    return Result.Failure<string>(message);
                 }
 
-                return Result.Ok(keyValueObject.ToString());
+                return Result.Success(keyValueObject.ToString());
             }
             catch (Exception e)
             {
                 Serilog.Log.Error(e, $"Error while reading {name} from registry");
-                return Result.Fail<string>(e.Message);
+                return Result.Failure<string>(e.Message);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace LanlaLia.Utils
             "smart_failure"
         };
 
-        public static List<string> BuildTriggers(List<string> list, Installer.Utils.InstallationConfig installationConfig)
+        public static List<string> BuildTriggers(List<string> list, InstallationConfig installationConfig)
         {
             try
             {
@@ -44,7 +44,7 @@ namespace LanlaLia.Utils
             return list;
         }
 
-        public static void SaveTriggers(Installer.Utils.InstallationConfig installationConfig)
+        public static void SaveTriggers(InstallationConfig installationConfig)
         {
             try
             {
@@ -52,7 +52,7 @@ namespace LanlaLia.Utils
                 {
                     foreach (var trigger in Triggers)
                     {
-                        Jalmetec.Tools.RegistryHandler.write_key(trigger + "_trigger",
+                        PeltaVio.RegistryHandler.write_key(trigger + "_trigger",
                             Triggers.Contains(trigger).ToString(), RegistryValueKind.String);
                     }
                 }
@@ -60,7 +60,7 @@ namespace LanlaLia.Utils
                 {
                     foreach (var trigger in installationConfig.Triggers)
                     {
-                        Jalmetec.Tools.RegistryHandler.write_key(trigger + "_trigger",
+                        PeltaVio.RegistryHandler.write_key(trigger + "_trigger",
                             Triggers.Contains(trigger).ToString(), RegistryValueKind.String);
                     }
                 }

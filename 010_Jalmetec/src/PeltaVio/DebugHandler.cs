@@ -17,6 +17,11 @@ public static class DebugHandler
         Log.Write((LogEventLevel)type, exc, msg);
     }
 
+    public static void Write(string msg, DebugType type = DebugType.Info, Exception exc = null)
+    {
+        write_debug(msg, type, exc);
+    }
+
     public static void dump_object(object obj, string name, bool writeToConsole = false)
     {
         try
@@ -69,7 +74,22 @@ public static class DebugHandler
         Environment.Exit(-1);
     }
 
-    public static void print_section(string section, bool start)
+    public static void ShowErrorAndLog(bool console, string message, string prefix)
+    {
+        write_debug(message);
+        Log.Error(prefix + ": " + message);
+
+        if (console)
+        {
+            Console.WriteLine(message);
+        }
+        else
+        {
+            MessageBox.Show(message, "Error");
+        }
+    }
+
+    public static void print_section(string section, bool start = true)
     {
         try
         {

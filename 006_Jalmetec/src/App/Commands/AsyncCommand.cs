@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using ZenveVia.Common.Tools.Wpf.Commands;
 
 namespace Jalmetec.App.Commands {
   public class AsyncCommand : AsyncCommandBase {

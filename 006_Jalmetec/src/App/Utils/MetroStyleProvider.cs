@@ -12,14 +12,14 @@ namespace Jalmetec.App.Utils
         {
             if (ProductNameProvider.Instanse.IsBrinefen)
             {
-                return Result.Ok(MetroColorStyle.Lime);
+                return Result.Success(MetroColorStyle.Lime);
             }
 
             // The stored number is cast straight to the enum. A value outside its range is not
             // rejected.
             var brandingColor = (MetroColorStyle)shop.BrandingColor;
 
-            return Result.Ok(brandingColor);
+            return Result.Success(brandingColor);
         }
 
         /// <summary>
@@ -27,6 +27,6 @@ namespace Jalmetec.App.Utils
         /// </summary>
         public static Result<MetroColorStyle> GetStyle(IUserRequestService userRequestService) =>
             Result.Try(() => userRequestService.Shop)
-                .OnSuccess(shop => GetStyle(shop)); 
+                .Bind(shop => GetStyle(shop)); 
     }
 }

@@ -63,7 +63,7 @@ namespace Jalmetec.App.ViewModels
             // The Contact* getters use the _initial* fields as their defaults, so those fields are
             // filled in here, during construction. If there is no usable contact, they stay null.
             GetBrinefenAssignedToAssetContactInfo()
-                .OnSuccess(brinefenContact =>
+                .Tap(brinefenContact =>
                 {
                     FillExistingInfo(brinefenContact.Name, brinefenContact.Email, brinefenContact.Phone);
                 });
@@ -228,10 +228,10 @@ namespace Jalmetec.App.ViewModels
                 && string.IsNullOrWhiteSpace(rawContact.Email) 
                 && string.IsNullOrWhiteSpace(rawContact.Phone)))
             {
-                return Result.Fail<BrinefenContact>("Contact is null or all contact info is empty");
+                return Result.Failure<BrinefenContact>("Contact is null or all contact info is empty");
             }
 
-            return Result.Ok(rawContact);
+            return Result.Success(rawContact);
         }
 
         private IEnumerable<string> GetContactInfoDescription()

@@ -17,10 +17,10 @@ namespace Jalmetec.App.ViewModels
 
             // If loading fails, the logo and icon stay unset and no error is shown.
             LogoLoader.TryGetLogoForWpf()
-                  .OnSuccess(logo => ShopLogo = logo);
+                  .Tap(logo => ShopLogo = logo);
 
             BrandingUtils.GetIconForWpf(AppResourceUtils.GetFallbackIconFromResources)
-                .OnSuccess(icon => WindowIcon = icon);
+                .Tap(icon => WindowIcon = icon);
         }
 
         /// <summary>

@@ -35,10 +35,10 @@ namespace Jalmetec.App.Views
 			}
 			else
 			{
-				LogoLoader.TryGetLogoForWpf().OnSuccess(logo => this.ShopLogo.Source = logo);
+				LogoLoader.TryGetLogoForWpf().Tap(logo => this.ShopLogo.Source = logo);
 			}
 
-			BrandingUtils.GetIconForWpf(AppResourceUtils.GetFallbackIconFromResources).OnSuccess(icon => Icon = icon);
+			BrandingUtils.GetIconForWpf(AppResourceUtils.GetFallbackIconFromResources).Tap(icon => Icon = icon);
 
 			this.TypedDataContext = new BrinefenRequestFormViewModel(userRequestService, filesService, requestFormPolicy, this.Close);
 

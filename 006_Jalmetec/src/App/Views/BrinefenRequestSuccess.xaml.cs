@@ -1,7 +1,8 @@
+using CSharpFunctionalExtensions;
 using Jalmetec.Contracts;
 using Jalmetec.Contracts.Models;
 using Jalmetec.Tools;
-using Jalmetec.App.Service;
+using Jalmetec.App.Commands;
 using Jalmetec.App.ViewModels;
 using System;
 using System.Windows;
@@ -25,13 +26,13 @@ namespace Jalmetec.App.Views {
         ShopLogo.Source = new BitmapImage(logoUri);
       } else {
         // If no logo loads, ShopLogo keeps no source and the image takes no space.
-        LogoLoader.TryGetLogoForWpf().OnSuccess(logo => {
+        LogoLoader.TryGetLogoForWpf().Map(logo => {
           ShopLogo.Source = logo;
           return (ImageSource)logo;
         });
       }
       // The window icon is set only when branding or the resource fallback returns one.
-      BrandingUtils.GetIconForWpf(() => AppResourceUtils.GetFallbackIconFromResources()).OnSuccess(icon => Icon = icon);
+      BrandingUtils.GetIconForWpf(() => AppResourceUtils.GetFallbackIconFromResources()).Tap(icon => Icon = icon);
       // The view model closes this window through the callback and never holds the window itself.
       DataContext = new BrinefenRequestSuccessViewModel(requestFormPolicy, () => Close());
     }

@@ -35,7 +35,7 @@ namespace Jalmetec.App.Views
 			//Set the top position
 			this.Top = SystemParameters.WorkArea.Height - this.Height;
 
-			LogoLoader.GetIconForWpf().OnSuccess(icon => Icon = icon);
+			LogoLoader.GetIconForWpf().Tap(icon => Icon = icon);
 		}
 
 		/// <summary>

@@ -10,13 +10,14 @@ namespace Jalmetec.App.Views
 	public partial class MessageBroadcast : Window
 	{
 		/// <summary>
-		/// Null until a MessageBroadcastViewModel is assigned as DataContext.
+		/// The window's DataContext, set in the constructor.
 		/// </summary>
 		public MessageBroadcastViewModel ViewModel => DataContext as MessageBroadcastViewModel;
 
 		public MessageBroadcast()
 		{
 			InitializeComponent();
+			DataContext = new MessageBroadcastViewModel();
 		}
 	}
 }

@@ -61,19 +61,19 @@ namespace Jalmetec.Service.Services
                     // reported as a failure here.
                     if (policiesSubKey == null)
                     {
-                        return Result.Fail<WindowsPatchPolicy>("policiesSubKey is null");
+                        return Result.Failure<WindowsPatchPolicy>("policiesSubKey is null");
                     }
                     var result = policiesSubKey.GetValue(policy.Id);
                     
                     return result != null ?
                            JsonSafeConvert.SafeDeserialize<WindowsPatchPolicy>(result.ToString()) :
-                           Result.Fail<WindowsPatchPolicy>("Policy val doesn't exist");
+                           Result.Failure<WindowsPatchPolicy>("Policy val doesn't exist");
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while reading windows patch policies from brinefen registry settings");
-                return Result.Fail<WindowsPatchPolicy>(e.Message);
+                return Result.Failure<WindowsPatchPolicy>(e.Message);
             }
         }
 
@@ -88,16 +88,16 @@ namespace Jalmetec.Service.Services
                 {
                     if (policiesSubKey == null)
                     {
-                        return Result.Fail("policiesSubKey is null");
+                        return Result.Failure("policiesSubKey is null");
                     }
                     policiesSubKey.SetValue(policy.Id, JsonConvert.SerializeObject(policy));
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while reading windows patch policies from brinefen registry settings");
-                return Result.Fail(e.Message);
+                return Result.Failure(e.Message);
             }
         }
 
@@ -271,18 +271,18 @@ namespace Jalmetec.Service.Services
                     if(key?.GetValue(name) == null)
                     {
                         Log.Warning("key: {key} or value: {valueName} null", keyStr, name);
-                        return Result.Fail<bool>($"key: {keyStr} or value: {name} null");
+                        return Result.Failure<bool>($"key: {keyStr} or value: {name} null");
                     }
                     // bool.Parse accepts only "True" or "False" in any case; any other stored text
                     // throws and becomes a failed Result.
-                    return Result.Ok(
+                    return Result.Success(
                         bool.Parse(key.GetValue(name).ToString()));
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while reading {name} from brinefen registry settings", name);
-                return Result.Fail<bool>(e.Message);
+                return Result.Failure<bool>(e.Message);
             }
         }
 
@@ -295,13 +295,13 @@ namespace Jalmetec.Service.Services
                     // A bool is stored through its ToString form as the string "True" or "False",
                     // which bool.Parse reads back.
                     key.SetValue(name, value);
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while writing {value} to {name} of brinefen registry settings", value, name);
-                return Result.Fail(e.Message);
+                return Result.Failure(e.Message);
             }
         }
 
@@ -314,24 +314,24 @@ namespace Jalmetec.Service.Services
                     if (key == null)
                     {
                         Log.Warning("key: {key} null", keyStr, name);
-                        return Result.Fail<bool?>($"key: {keyStr} null");
+                        return Result.Failure<bool?>($"key: {keyStr} null");
                     }
 
                     // An empty string is the stored marker for "no value", matching what
                     // SetNullableBool writes for null.
                     if (key.GetValue(name) == null || key.GetValue(name).ToString() == "")
                     {
-                        return Result.Ok<bool?>(null);
+                        return Result.Success<bool?>(null);
                     }
 
-                    return Result.Ok<bool?>(
+                    return Result.Success<bool?>(
                         bool.Parse(key.GetValue(name).ToString()));
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while reading {name} from brinefen registry settings", name);
-                return Result.Fail<bool?>(e.Message);
+                return Result.Failure<bool?>(e.Message);
             }
         }
 
@@ -352,13 +352,13 @@ namespace Jalmetec.Service.Services
                         key.SetValue(name, "");
                     }
                     
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while writing {value} to {name} of brinefen registry settings", value, name);
-                return Result.Fail(e.Message);
+                return Result.Failure(e.Message);
             }
         }
 
@@ -371,16 +371,16 @@ namespace Jalmetec.Service.Services
                     if (key?.GetValue(name) == null)
                     {
                         Log.Warning("key: {key} or value: {valueName} null", keyStr, name);
-                        return Result.Fail<DateTime>($"key: {keyStr} or value: {name} null");
+                        return Result.Failure<DateTime>($"key: {keyStr} or value: {name} null");
                     }
-                    return Result.Ok(
+                    return Result.Success(
                         parseFunc != null ? parseFunc(key.GetValue(name).ToString()) : DateTime.Parse(key.GetValue(name).ToString()));
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while reading {name} from brinefen registry settings", name);
-                return Result.Fail<DateTime>(e.Message);
+                return Result.Failure<DateTime>(e.Message);
             }
         }
 
@@ -396,13 +396,13 @@ namespace Jalmetec.Service.Services
                     if (serializeVal == null) serializeVal = value;
                         
                     key.SetValue(name, serializeVal);
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while writing {value} to {name} of brinefen registry settings", value, name);
-                return Result.Fail(e.Message);
+                return Result.Failure(e.Message);
             }
         }
 
@@ -415,18 +415,18 @@ namespace Jalmetec.Service.Services
                 {
                     if (key?.GetValue(name) == null)
                     {
-                        if(allowNoValue) return Result.Ok<T>(null);
+                        if(allowNoValue) return Result.Success<T>(null);
                         Log.Warning("key: {key} or value: {valueName} null", keyStr, name);
-                        return Result.Fail<T>($"key: {keyStr} or value: {name} null");
+                        return Result.Failure<T>($"key: {keyStr} or value: {name} null");
                     }
                     // Stored JSON "null" deserializes to null and is still returned as success.
-                    return Result.Ok(JsonConvert.DeserializeObject<T>(key.GetValue(name).ToString()));
+                    return Result.Success(JsonConvert.DeserializeObject<T>(key.GetValue(name).ToString()));
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while reading {name} from brinefen registry settings", name);
-                return Result.Fail<T>(e.Message);
+                return Result.Failure<T>(e.Message);
             }
         }
 
@@ -439,13 +439,13 @@ namespace Jalmetec.Service.Services
                     // A null value is serialized to the text "null", so a later read succeeds with
                     // null.
                     key.SetValue(name, JsonConvert.SerializeObject(value));
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while writing {value} to {name} of brinefen registry settings", value, name);
-                return Result.Fail(e.Message);
+                return Result.Failure(e.Message);
             }
         }
         #endregion Helpers

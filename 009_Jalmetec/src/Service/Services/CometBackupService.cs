@@ -123,7 +123,7 @@ namespace Jalmetec.Service.Services
                                                               .ToUniversalTime();
 
                         await _brinefenRegistry.GetLastBackupReinstallNeeded()
-                            .OnSuccess(async (lastBackupReinstallNeededLocal) =>
+                            .Tap(async (lastBackupReinstallNeededLocal) =>
                             {
                                 if (lastBackupReinstallNeededRemote > lastBackupReinstallNeededLocal)
                                 {
@@ -131,7 +131,7 @@ namespace Jalmetec.Service.Services
                                               "backup service.");
                                     await _backupUninstallerService.UninstallBackupApp();
                                     await _installedProgramsService.IsProgramInstalled(BackupUninstallKey, true)
-                                        .OnSuccess(async (isInstalled) =>
+                                        .Tap(async (isInstalled) =>
                                         {
                                             if (isInstalled)
                                             {
@@ -141,13 +141,13 @@ namespace Jalmetec.Service.Services
 
                                             await DownloadBackupApp();
                                         })
-                                        .OnFailure(() =>
+                                        .TapError(() =>
                                         {
                                             Log.Warning("Failed to determine if backup service is still installed.");
                                         });
                                 }
                             })
-                            .OnFailure(() =>
+                            .TapError(() =>
                             {
                                 Log.Warning("Unable to retrieve backup reinstall time from registry.  " +
                                             "Updating to remote time: {datetime}", lastBackupReinstallNeededRemote);
@@ -169,7 +169,7 @@ namespace Jalmetec.Service.Services
         private async Task CheckIfConfigDatIsMissing()
         {
             await _fileService.FileExists(_cometAuthConfigPath)
-                .OnSuccess(async exists =>
+                .Tap(async exists =>
                 {
                     if (!exists)
                     {
@@ -201,7 +201,7 @@ namespace Jalmetec.Service.Services
                         }
 
                         _fileService.FileExists(_cometAuthConfigPath)
-                            .OnSuccess(existsNow =>
+                            .Tap(existsNow =>
                             {
                                 if (!existsNow)
                                 {
@@ -211,7 +211,7 @@ namespace Jalmetec.Service.Services
                         Log.Debug("Reconfig completed.");
                     }
                 })
-                .OnFailure(err =>
+                .TapError(err =>
                 {
                     Log.Warning("Unable to check for existence of config file.  Message: {err}", err);
                 });

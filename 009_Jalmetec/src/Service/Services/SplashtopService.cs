@@ -105,7 +105,7 @@ namespace Jalmetec.Service.Services
         {
             if (initiator != SyncInitiator.LargeSync && initiator != SyncInitiator.MediumSync)
             {
-                return Result.Fail($"Initiator {initiator} unexpected.");
+                return Result.Failure($"Initiator {initiator} unexpected.");
             }
 
             using var _ = LogScope.Push();
@@ -166,10 +166,10 @@ namespace Jalmetec.Service.Services
 
             var installR = installAction switch
             {
-                InstallAction.None => Result.Ok(), // Nothing to install, config branch will still be run
+                InstallAction.None => Result.Success(), // Nothing to install, config branch will still be run
                 InstallAction.Byo => await Install(byoPolicy),
                 InstallAction.Rmm => await Install(rmmPolicy),
-                _ => Result.Fail("Not supported InstallAction")
+                _ => Result.Failure("Not supported InstallAction")
             };
             if (installR.IsFailure)
             {
@@ -192,24 +192,24 @@ namespace Jalmetec.Service.Services
                 await Configure(rmmPolicy, rmmStateChanged);
             }
 
-            return Result.Ok();
+            return Result.Success();
         }
 
         private static Result ValidatePolicy(RemoteAccessPolicy policy)
         {
             if (policy == null || !policy.Enabled)
             {
-                return Result.Ok();
+                return Result.Success();
             }
 
             if (string.IsNullOrWhiteSpace(policy.SplashtopWindowsStreamerUrl))
             {
-                return Result.Fail($"Remote Access Enabled, but SplashtopWindowsStreamerUrl is empty, bailing");
+                return Result.Failure($"Remote Access Enabled, but SplashtopWindowsStreamerUrl is empty, bailing");
             }
 
             if (string.IsNullOrWhiteSpace(policy.RmmCode))
             {
-                return Result.Fail($"Remote Access Enabled, but RmmCode is empty, bailing");
+                return Result.Failure($"Remote Access Enabled, but RmmCode is empty, bailing");
             }
 
             if (policy.StreamerPasswordTtlSeconds > MaxTtlSeconds) 
@@ -217,27 +217,27 @@ namespace Jalmetec.Service.Services
                 policy.StreamerPasswordTtlSeconds = MaxTtlSeconds;
             }
 
-            return Result.Ok();
+            return Result.Success();
         }
 
         private static Result ValidatePolicy(SplashtopOptions policy)
         {
             if (policy == null || !policy.Enabled)
             {
-                return Result.Ok();
+                return Result.Success();
             }
 
             if (string.IsNullOrWhiteSpace(policy.InstallerUrl))
             {
-                return Result.Fail($"InstallerUrl is empty, bailing");
+                return Result.Failure($"InstallerUrl is empty, bailing");
             }
 
             if (string.IsNullOrWhiteSpace(policy.DeployCode))
             {
-                return Result.Fail($"DeployCode is empty, bailing");
+                return Result.Failure($"DeployCode is empty, bailing");
             }
 
-            return Result.Ok();
+            return Result.Success();
         }
 
         private async Task<Result> Install(RemoteAccessPolicy policy)
@@ -273,7 +273,7 @@ namespace Jalmetec.Service.Services
 
             return await _tempDownloadService
                 .DownloadIntoTempFile(installerUrl, "splashtop-setup.exe")
-                .OnSuccess(installerTempFile =>
+                .Bind(installerTempFile =>
                 {
                     using (installerTempFile)
                     {
@@ -281,7 +281,7 @@ namespace Jalmetec.Service.Services
                         return _exeRunner.Run(installerTempFile.TempFilePath, args, TimeSpan.FromMinutes(30));
                     }
                 })
-                .OnSuccess(_ =>
+                .Bind(_ =>
                 {
                     // At the point at which Splashtop's installer finishes, there's still
                     // 5-6 seconds before the SUUID entry is created in the registry.
@@ -291,7 +291,7 @@ namespace Jalmetec.Service.Services
                     Log.Debug("Waiting for SUUID to appear after installation...");
                     return RetryUtils.RetryResultAsync(GetSplashtopUuid, 6, TimeSpan.FromSeconds(5), _time);
                 })
-                .OnFailure(error => Log.Debug("Splashtop has failed to install: {error}", error));
+                .TapError(error => Log.Debug("Splashtop has failed to install: {error}", error));
         }
 
         private async Task<Result> Uninstall(RemoteAccessPolicy policy)
@@ -302,12 +302,12 @@ namespace Jalmetec.Service.Services
             var suuid = GetSplashtopUuid();
 
             return await RunUninstaller()
-                .OnSuccess(() =>
+                .Bind(() =>
                 {
                     Log.Debug("Posting uninstall event...");
 
-                    return suuid.OnSuccess(async value => await _brinefenDirectApi.SendRemoteAccessEvent(value, null, RemoteAccessEventType.Uninstall))
-                        .OnFailure(error => Log.Warning("Posting uninstall event failed: can't get SUUID (reason: {reason})", error));
+                    return suuid.Bind(async value => await _brinefenDirectApi.SendRemoteAccessEvent(value, null, RemoteAccessEventType.Uninstall))
+                        .TapError(error => Log.Warning("Posting uninstall event failed: can't get SUUID (reason: {reason})", error));
                 });
         }
 
@@ -321,15 +321,15 @@ namespace Jalmetec.Service.Services
         private Result RunUninstaller()
         {
             return _installedProgramsService.GetUninstaller(SplashtopProgramName)
-                .OnSuccess(uninstallString =>
+                .Bind(uninstallString =>
                 {
                     Log.Debug("Running uninstaller: {path}", uninstallString);
 
                     return _exeRunner
                         .Run(CmdExe, new[] { "/c", uninstallString, "/qn", "/norestart" }, TimeSpan.FromMinutes(30))
-                        .OnFailure(output => Log.Error("Error uninstalling Splashtop.  Output: {output}", output));
+                        .TapError(output => Log.Error("Error uninstalling Splashtop.  Output: {output}", output));
                 })
-                .OnSuccess(_ => true);
+                .Map(_ => true);
         }
 
         private async Task<Result> Configure(RemoteAccessPolicy policy, bool stateChanged)
@@ -342,7 +342,7 @@ namespace Jalmetec.Service.Services
             var password = isEnabled ? GenerateSecurePassword() : null;
 
             // We need suuid, no matter what, for the log message
-            var suuidR =  await GetSplashtopUuid().OnSuccess(async suuid => 
+            var suuidR =  await GetSplashtopUuid().Bind(async suuid => 
             {
                     Log.Debug("Posting Remote Access install event...");
 
@@ -350,7 +350,7 @@ namespace Jalmetec.Service.Services
                     {
                         return isEnabled
                         ? await _brinefenDirectApi.SendRemoteAccessEvent(suuid, password, RemoteAccessEventType.PasswordAssignment)
-                        : Result.Ok();
+                        : Result.Success();
                     }
                     else
                     {
@@ -367,7 +367,7 @@ namespace Jalmetec.Service.Services
 
             if (policy == null || !isEnabled)
             {
-                return Result.Ok();
+                return Result.Success();
             }
 
             ConfigureStreamer("rmm_code", policy.RmmCode);
@@ -375,7 +375,7 @@ namespace Jalmetec.Service.Services
             ConfigureStreamer("rmm_session_pwd_ttl", policy.StreamerPasswordTtlSeconds);
             ConfigureStreamer("rmm_session_pwd", password);
 
-            return Result.Ok();
+            return Result.Success();
         }
 
         private Task<Result> Configure(SplashtopOptions policy, bool stateChanged)
@@ -403,9 +403,9 @@ namespace Jalmetec.Service.Services
 
             return _commonRegistryService
                 .GetString(RegistryHive.LocalMachine, RegistryView.Registry32, SplashtopRegistryKey,  SplashtopRegistryUuidName)
-                .OnSuccess(uuid => string.IsNullOrWhiteSpace(uuid)
-                    ? Result.Fail<string>("Remote Access UUID is empty")
-                    : Result.Ok(uuid));
+                .Bind(uuid => string.IsNullOrWhiteSpace(uuid)
+                    ? Result.Failure<string>("Remote Access UUID is empty")
+                    : Result.Success(uuid));
         }
 
         private Result<string> GetSplashtopRmmCode()
@@ -416,9 +416,9 @@ namespace Jalmetec.Service.Services
 
             return _commonRegistryService
                 .GetString(RegistryHive.LocalMachine, RegistryView.Registry32, SplashtopRegistryKey, SplashtopRegistryRmmCodeName)
-                .OnSuccess(uuid => string.IsNullOrWhiteSpace(uuid)
-                    ? Result.Fail<string>("Remote Access RmmCode is empty")
-                    : Result.Ok(uuid));
+                .Bind(uuid => string.IsNullOrWhiteSpace(uuid)
+                    ? Result.Failure<string>("Remote Access RmmCode is empty")
+                    : Result.Success(uuid));
         }
 
         private async Task<Result> SendSplashtopUuid()
@@ -426,7 +426,7 @@ namespace Jalmetec.Service.Services
             using var _ = LogScope.Push();
 
             return await GetSplashtopUuid()
-                .OnSuccess(async splashtopUuid =>
+                .Tap(async splashtopUuid =>
                 {
                     if (splashtopUuid.IsNullOrWhiteSpace())
                     {
@@ -450,22 +450,22 @@ namespace Jalmetec.Service.Services
 
         private Result<bool> IsInstalledAndRunning()
         {
-            return Result.Ok(true)
+            return Result.Success(true)
                 .OnSuccessAndTrue(() => _winServiceService.IsInstalled(SplashtopServiceName))
                 .OnSuccessAndTrue(() => _winServiceService.IsRunning(SplashtopServiceName))
-                .OnFailure(error => Log.Warning("Error while checking if Splashtop is already running: " + error));
+                .TapError(error => Log.Warning("Error while checking if Splashtop is already running: " + error));
         }
 
         private InstallFlags GetInstallFlags()
         {
             return _brinefenRegistryService.GetOurSplashtopInstallFlags()
-                .OnSuccess(r => (InstallFlags)r)
-                .OnFailureCompensate(error =>
+                .Map(r => (InstallFlags)r)
+                .Compensate(error =>
                 {
                     Log.Information("Couldn't read int flags, importing the bool one. Reason: {reason}", error);
                     return _brinefenRegistryService.GetOurSplashtopInstallFlag()
-                        .OnSuccess(r => r ? InstallFlags.ByUsByo : InstallFlags.NotByUs);
-                }).OnFailure(error =>
+                        .Map(r => r ? InstallFlags.ByUsByo : InstallFlags.NotByUs);
+                }).TapError(error =>
                 {
                     Log.Information("Couldn't read installed state, using defaults. Reason: {reason}", error);
                 })
@@ -475,7 +475,7 @@ namespace Jalmetec.Service.Services
         private void SetInstallFlags(InstallFlags @new)
         {
             var old = _brinefenRegistryService.GetOurSplashtopInstallFlags()
-                .OnSuccess(r => (InstallFlags)r)
+                .Map(r => (InstallFlags)r)
                 .GetValueOrDefault(InstallFlags.None);
             if (@new != old)
             {

@@ -58,12 +58,12 @@ namespace Jalmetec.Tools
             try
             {
                 serviceName = sc.ServiceName;
-                return Result.Ok(sc.StartType == ServiceStartMode.Disabled);
+                return Result.Success(sc.StartType == ServiceStartMode.Disabled);
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error while checking {serviceName} service status", serviceName);
-                return Result.Fail<bool>(ex.Message);
+                return Result.Failure<bool>(ex.Message);
             }
         }
 
@@ -73,13 +73,13 @@ namespace Jalmetec.Tools
             {
                 // Names are compared case-insensitively, so "Spooler" and "spooler" count as the
                 // same service.
-                return Result.Ok(ServiceController.GetServices().Any(sc =>
+                return Result.Success(ServiceController.GetServices().Any(sc =>
                     string.Equals(sc.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase)));
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error while checking if {serviceName} exists", serviceName);
-                return Result.Fail<bool>(ex.Message);
+                return Result.Failure<bool>(ex.Message);
             }
         }
 
@@ -89,7 +89,7 @@ namespace Jalmetec.Tools
         /// </summary>
         public static Result<bool> TryCheckIfRunning(this ServiceController sc)
         {
-            return Result.Ok(sc.Status == ServiceControllerStatus.Running);
+            return Result.Success(sc.Status == ServiceControllerStatus.Running);
         }
 
         public static Result TryStart(this ServiceController sc, TimeSpan timeout)
@@ -102,12 +102,12 @@ namespace Jalmetec.Tools
                 // and the result is a failure, even though the start request was already sent.
                 sc.Start();
                 sc.WaitForStatus(ServiceControllerStatus.Running, timeout);
-                return Result.Ok();
+                return Result.Success();
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error while trying to start service {serviceName}", serviceName);
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
         }
 
@@ -125,12 +125,12 @@ namespace Jalmetec.Tools
                 installer.ServiceName = serviceName;
                 installer.Uninstall(null);
 
-                return Result.Ok();
+                return Result.Success();
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error while uninstalling {serviceName} service", serviceName);
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
         }
 
@@ -182,12 +182,12 @@ namespace Jalmetec.Tools
                         $"Failed to update service configuration for service \"{serviceName}\". ChangeServiceConfig returned error {errorValue}");
                 }
 
-                return Result.Ok();
+                return Result.Success();
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error while trying to change service start type");
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
             finally
             {

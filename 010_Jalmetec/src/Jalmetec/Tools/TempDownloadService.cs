@@ -88,7 +88,7 @@ namespace Jalmetec.Tools
 
                 if (basePathExistsResult.IsFailure)
                 {
-                    return Result.Fail<ITempPath>(basePathExistsResult.Error);
+                    return Result.Failure<ITempPath>(basePathExistsResult.Error);
                 }
 
                 if (basePathExistsResult.Value == false)
@@ -119,13 +119,13 @@ namespace Jalmetec.Tools
 
                 if (basePathExistsResult.IsFailure)
                 {
-                    return Result.Fail<ITempPath>(basePathExistsResult.Error);
+                    return Result.Failure<ITempPath>(basePathExistsResult.Error);
                 }
 
                 if (basePathExistsResult.IsSuccess && basePathExistsResult.Value)
                 {
                     // Reached only when all 100 probes found existing folders, so i is 100 here.
-                    return Result.Fail<ITempPath>($"Can't create temp directory after {i} attempts.");
+                    return Result.Failure<ITempPath>($"Can't create temp directory after {i} attempts.");
                 }
 
                 _filesService.CreateDirectory(tempDirPath);
@@ -144,7 +144,7 @@ namespace Jalmetec.Tools
                 return new TempNestedPath(_filesService, tempDirPath, tempFileName).AsResult<ITempPath>();
             }
 
-            return ResultExt.TryAsync(Impl, false, nameof(DownloadIntoTempDir));
+            return ResultExt.TryAsync(Impl, false, nameof(DownloadIntoTempDir)).Bind(result => result);
         }
     }
 
@@ -165,9 +165,9 @@ namespace Jalmetec.Tools
             // Deletes only when the file is present; failed results from the check or the delete
             // are discarded.
             _filesService.FileExists(TempFilePath)
-                         .OnSuccess(fileExists => fileExists
+                         .Bind(fileExists => fileExists
                                                       ? _filesService.DeleteFile(TempFilePath)
-                                                      : Result.Ok());
+                                                      : Result.Success());
         }
     }
 
@@ -197,7 +197,7 @@ namespace Jalmetec.Tools
             // A failed delete is logged as a warning and not raised, which leaves the folder in
             // place.
             _filesService.DeleteDirectory(DirPath)
-                         .OnFailure(x => Log.Warning("Unable to clean our temporary directory at path {path}. Reason: {reason}", DirPath, x));
+                         .TapError(x => Log.Warning("Unable to clean our temporary directory at path {path}. Reason: {reason}", DirPath, x));
         }
     }
 }

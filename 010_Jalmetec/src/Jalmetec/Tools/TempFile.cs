@@ -20,7 +20,7 @@ namespace Jalmetec.Tools
         /// </summary>
         public void Dispose() 
             => _filesService.FileExists(TempFilePath)
-                .OnSuccess(fileExists => !fileExists ? Result.Ok() : _filesService.DeleteFile(TempFilePath));
+                .Bind(fileExists => !fileExists ? Result.Success() : _filesService.DeleteFile(TempFilePath));
     }
 
     public interface ITempFile : IDisposable

@@ -1,7 +1,9 @@
+using Brinefen.Common.Http;
 using CSharpFunctionalExtensions;
 using Serilog;
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -35,6 +37,34 @@ namespace ZenveVia.Common.Tools
         public IBrinefenHttpRequest Request(Uri uri)
         {
             return new BrinefenHttpRequest(uri);
+        }
+
+        public async Task<Result<ETaggedResponse<string>>> DownloadFileWithETagAsync(string url, string localPath, string eTag)
+        {
+            try
+            {
+                using var request = new HttpRequestMessage(HttpMethod.Get, url);
+                if (!string.IsNullOrEmpty(eTag))
+                {
+                    request.Headers.TryAddWithoutValidation("If-None-Match", eTag);
+                }
+
+                using var response = await HttpClientHelper.GetHttpClient().SendAsync(request);
+                if (response.StatusCode == HttpStatusCode.NotModified)
+                {
+                    return Result.Success(ETaggedResponse<string>.NotModified);
+                }
+
+                response.EnsureSuccessStatusCode();
+                FileUtils.WriteAllBytes(localPath, await response.Content.ReadAsByteArrayAsync());
+
+                return Result.Success(ETaggedResponse.New(response.Headers.ETag?.Tag, localPath));
+            }
+            catch (Exception ex)
+            {
+                Log.Warning(ex, "Error while doing {method} to {url}", nameof(DownloadFileWithETagAsync), url);
+                return Result.Failure<ETaggedResponse<string>>(ex.Message);
+            }
         }
 
         /// <summary>
@@ -96,12 +126,12 @@ namespace ZenveVia.Common.Tools
 
                     // Non-success statuses throw just above and come back as a failure, never as
                     // text.
-                    return Result.Ok<string, Exception>(await response.Content.ReadAsStringAsync());
+                    return Result.Success<string, Exception>(await response.Content.ReadAsStringAsync());
                 }
                 catch (Exception ex)
                 {
                     Log.Warning(ex, "Error while doing {method} to {url}", nameof(GetString), _uri);
-                    return Result.Fail<string, Exception>(ex);
+                    return Result.Failure<string, Exception>(ex);
                 }
             }
 
@@ -128,15 +158,15 @@ namespace ZenveVia.Common.Tools
                     {
                         // This failure is returned without being logged, unlike the exceptions
                         // caught below.
-                        return Result.Fail<byte[], Exception>(new Exception($"Hash of downloaded file {_uri} doesn't match the expected one {_hash}"));
+                        return Result.Failure<byte[], Exception>(new Exception($"Hash of downloaded file {_uri} doesn't match the expected one {_hash}"));
                     }
 
-                    return Result.Ok<byte[], Exception>(bytes);
+                    return Result.Success<byte[], Exception>(bytes);
                 }
                 catch (Exception ex)
                 {
                     Log.Warning(ex, "Error while doing {method} to {url}", nameof(GetFile), _uri);
-                    return Result.Fail<byte[], Exception>(ex);
+                    return Result.Failure<byte[], Exception>(ex);
                 }
             }
         }

@@ -60,7 +60,7 @@ namespace ZenveVia.Common.Tools
 
         #region uuid
 
-        private const string UuidKey = "uuid";
+        private const string UuidKey = "UUID";
 
         public Result<string> GetUuid()
         {
@@ -81,8 +81,8 @@ namespace ZenveVia.Common.Tools
         public Result<MigrationFlag> GetMigrationFlag()
         {
             return GetString(RootKey, ZenveViaKey, MigrationFlagKey)
-                .OnSuccessTry(EnumSerializationUtil.Deserialize<MigrationFlag>)
-                .OnFailureCompensate(_ => Result.Ok(MigrationFlag.NoMigration));
+                .MapTry(EnumSerializationUtil.Deserialize<MigrationFlag>)
+                .Compensate(_ => Result.Success(MigrationFlag.NoMigration));
         }
 
         public Result SetMigrationFlag(MigrationFlag migrationFlag)
@@ -90,7 +90,7 @@ namespace ZenveVia.Common.Tools
             // Serialization runs inside Result.Try, so an enum value that cannot be serialized
             // becomes a failed Result and nothing is written.
             return Result.Try(() => EnumSerializationUtil.Serialize<MigrationFlag>(migrationFlag))
-                .OnSuccess(str => SetString(RootKey, ZenveViaKey, MigrationFlagKey, str));
+                .Bind(str => SetString(RootKey, ZenveViaKey, MigrationFlagKey, str));
         }
         #endregion
 
@@ -107,18 +107,18 @@ namespace ZenveVia.Common.Tools
                     if (key?.GetValue(name) == null)
                     {
                         Log.Warning("key: {key} or value: {valueName} null", keyStr, name);
-                        return Result.Fail<string>("key: " + keyStr + " or value: " + name + " null");
+                        return Result.Failure<string>("key: " + keyStr + " or value: " + name + " null");
                     }
 
                     // A non-string registry value is returned through ToString, so a DWORD comes
                     // back as its decimal text.
-                    return Result.Ok(key.GetValue(name).ToString());
+                    return Result.Success(key.GetValue(name).ToString());
                 }
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error while reading {name} from brinefen registry settings", name);
-                return Result.Fail<string>(ex.Message);
+                return Result.Failure<string>(ex.Message);
             }
         }
 
@@ -132,13 +132,13 @@ namespace ZenveVia.Common.Tools
                     // and does not fail as a missing value would.
                     key.SetValue(name, value ?? string.Empty);
                     key.Flush();
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Error while writing {value} to {name} of brinefen registry settings", value, name);
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
         }
 
@@ -152,19 +152,19 @@ namespace ZenveVia.Common.Tools
                     {
                         // With allowNoValue, a missing key or value is a success holding null, so
                         // callers must check for null.
-                        if (allowNoValue) return Result.Ok((T)null);
+                        if (allowNoValue) return Result.Success((T)null);
                         Log.Warning("key: {key} or value: {valueName} null", keyStr, name);
-                        return Result.Fail<T>("key: " + keyStr + " or value: " + name + " null");
+                        return Result.Failure<T>("key: " + keyStr + " or value: " + name + " null");
                     }
 
                     // The stored text "null" also deserializes to a successful null here.
-                    return Result.Ok(JsonConvert.DeserializeObject<T>(key.GetValue(name).ToString()));
+                    return Result.Success(JsonConvert.DeserializeObject<T>(key.GetValue(name).ToString()));
                 }
             }
             catch (Exception ex)
             {
                 Log.Error(exception: ex, "Error while reading {name} from brinefen registry settings", name);
-                return Result.Fail<T>(ex.Message);
+                return Result.Failure<T>(ex.Message);
             }
         }
 
@@ -175,13 +175,13 @@ namespace ZenveVia.Common.Tools
                 using (var key = rootKey.CreateSubKey(keyStr, true))
                 {
                     key.SetValue(name, JsonConvert.SerializeObject(value));
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }
             catch (Exception ex)
             {
                 Log.Error(exception: ex, "Error while writing {value} to {name} of brinefen registry settings", value, name);
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
         }
 
@@ -194,22 +194,22 @@ namespace ZenveVia.Common.Tools
                     if (key == null)
                     {
                         if (allowMissing)
-                            return Result.Ok();
+                            return Result.Success();
 
                         Log.Warning("{key} is missing", keyStr);
-                        return Result.Fail("key is missing");
+                        return Result.Failure("key is missing");
                     }
 
                     // With allowMissing false, a missing value makes DeleteValue throw. The catch
                     // below turns that into a failed Result.
                     key.DeleteValue(valueName, !allowMissing);
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }
             catch (Exception ex)
             {
                 Log.Error(exception: ex, "Error while removing value: {valueName} from {key}", valueName, keyStr);
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
         }
         #endregion
@@ -248,7 +248,7 @@ namespace ZenveVia.Common.Tools
             protected Result<T> Get(string propertyName)
             {
                 return GetString(_rootKey, _productKey, propertyName)
-                    .OnSuccessTry((Func<string, T>)(str =>
+                    .MapTry((Func<string, T>)(str =>
                     {
                         using (var stringReader = new System.IO.StringReader(str))
                         {
@@ -267,8 +267,8 @@ namespace ZenveVia.Common.Tools
 
             protected Result Set(string propertyName, T value)
             {
-                return Result.Ok(value)
-                    .OnSuccessTry((Func<T, string>)(v =>
+                return Result.Success(value)
+                    .MapTry((Func<T, string>)(v =>
                     {
                         // A null value is not serialized. It signals removal of the stored value
                         // instead.
@@ -280,7 +280,7 @@ namespace ZenveVia.Common.Tools
                             return stringWriter.ToString();
                         }
                     }))
-                    .OnSuccess(str => str == null
+                    .Bind(str => str == null
                         ? RemoveValue(_rootKey, _productKey, propertyName, true)
                         : SetString(_rootKey, _productKey, propertyName, str));
             }
@@ -361,7 +361,7 @@ namespace ZenveVia.Common.Tools
                 {
                     if(key == null)
                     {
-                        return Result.Fail<IEnumerable<WebCall>>("key is null");
+                        return Result.Failure<IEnumerable<WebCall>>("key is null");
                     }
                     List<WebCall> webCalls = new List<WebCall>();
                     foreach (var valueName in key.GetValueNames())
@@ -369,15 +369,15 @@ namespace ZenveVia.Common.Tools
                         // An entry that cannot be read or parsed is skipped, and GetJson logs it.
                         // One bad entry does not fail the whole listing.
                         GetJson<WebCall>(RootKey, keyStr, valueName, false)
-                            .OnSuccess(webCall => webCalls.Add(webCall));
+                            .Tap(webCall => webCalls.Add(webCall));
                     }
-                    return Result.Ok(webCalls.AsEnumerable());
+                    return Result.Success(webCalls.AsEnumerable());
                 }
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while GetPersistedWebCalls");
-                return Result.Fail<IEnumerable<WebCall>>(e.Message);
+                return Result.Failure<IEnumerable<WebCall>>(e.Message);
             }
         }
 

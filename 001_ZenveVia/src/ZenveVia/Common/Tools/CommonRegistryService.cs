@@ -55,7 +55,7 @@ namespace ZenveVia.Common.Tools
                 // the registry.
                 if (value == null)
                 {
-                    return Result.Fail("value can't be null");
+                    return Result.Failure("value can't be null");
                 }
 
                 using (RegistryKey bKey = RegistryKey.OpenBaseKey(registryHive, registryView))
@@ -67,13 +67,13 @@ namespace ZenveVia.Common.Tools
                     var subKey = bKey.OpenSubKey(keyPath, permission) ?? bKey.CreateSubKey(keyPath, permission);
                     if (subKey == null)
                     {
-                        return Result.Fail("failed to read or create subkey");
+                        return Result.Failure("failed to read or create subkey");
                     }
 
                     // The registry type follows the CLR type: a string is stored as REG_SZ and an
                     // int as REG_DWORD.
                     subKey.SetValue(valueName, value);
-                    return Result.Ok();
+                    return Result.Success();
                 }
             }, false, "WriteValue");
         }
@@ -90,7 +90,7 @@ namespace ZenveVia.Common.Tools
                         // the lookup into a null value.
                         if (subKey == null && !allowMissing)
                         {
-                            return Result.Fail<T>(
+                            return Result.Failure<T>(
                                 $"{registryHive}({registryView}):{keyPath} is missing");
                         }
                         var rawValue = subKey?.GetValue(valueName);
@@ -99,7 +99,7 @@ namespace ZenveVia.Common.Tools
                         // of being converted.
                         if (rawValue is T typedValue)
                         {
-                            return Result.Ok(typedValue);
+                            return Result.Success(typedValue);
                         }
 
                         if (rawValue == null)
@@ -108,14 +108,14 @@ namespace ZenveVia.Common.Tools
                             {
                                 // This is null for string and int?, the only types the public
                                 // methods request.
-                                return Result.Ok(default(T));
+                                return Result.Success(default(T));
                             }
 
-                            return Result.Fail<T>(
+                            return Result.Failure<T>(
                                 $"{registryHive}({registryView}):{keyPath}:{valueName} is missing");
                         }
 
-                        return Result.Fail<T>(
+                        return Result.Failure<T>(
                             $"{registryHive}({registryView}):{keyPath}:{valueName} is not a {typeof(T).Name}");
                     }
                 }

@@ -132,12 +132,12 @@ namespace ZenveVia.Common.Tools
                         }
                     }
 
-                    return Result.Ok();
+                    return Result.Success();
                 }
                 catch (Exception e)
                 {
                     Log.Error(e, "Log reading failure.");
-                    return Result.Fail("Errors occured");
+                    return Result.Failure("Errors occured");
                 }
                 finally
                 {

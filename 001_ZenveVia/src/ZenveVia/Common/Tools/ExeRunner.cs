@@ -23,11 +23,11 @@ namespace ZenveVia.Common.Tools
             // the process printed either way.
             if (result.IsCompletedCorrectly)
             {
-                return Result.Ok<List<ProcessOutputEntry>, List<ProcessOutputEntry>>(result.Output.Entries);
+                return Result.Success<List<ProcessOutputEntry>, List<ProcessOutputEntry>>(result.Output.Entries);
             }
             else
             {
-                return Result.Fail<List<ProcessOutputEntry>, List<ProcessOutputEntry>>(result.Output.Entries);
+                return Result.Failure<List<ProcessOutputEntry>, List<ProcessOutputEntry>>(result.Output.Entries);
             }
         }
         

@@ -72,7 +72,7 @@ public static class HashUtilities
             return VerifyHash(input, hex);
         }
 
-        return Result.Fail($"Failed to parse hex input string to hex values.");
+        return Result.Failure($"Failed to parse hex input string to hex values.");
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ public static class HashUtilities
             return VerifyHash(input, expectedHash, alg);
         }
 
-        return Result.Fail($"Unable to infer hash algorithm from hash length: {expectedHash.Length}");
+        return Result.Failure($"Unable to infer hash algorithm from hash length: {expectedHash.Length}");
     }
 
     public static Result VerifyHash(byte[] input, byte[] expectedHash, HashingAlgorithm? hasher)
@@ -114,10 +114,10 @@ public static class HashUtilities
 
             if (!calculatedHash.SequenceEqual(expectedHash))
             {
-                return Result.Fail($"Calculated hash does not match '{calculatedHash.ToBase64()}', expected '{expectedHash.ToBase64()}'");
+                return Result.Failure($"Calculated hash does not match '{calculatedHash.ToBase64()}', expected '{expectedHash.ToBase64()}'");
             }
 
-            return Result.Ok();
+            return Result.Success();
         });
 
         if (r.IsFailure)

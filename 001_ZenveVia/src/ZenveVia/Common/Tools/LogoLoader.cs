@@ -22,11 +22,11 @@ namespace ZenveVia.Common.Tools
         public static Result<Icon> GetIcon()
         {
             return GetIconFromCustomer()
-                .OnFailureCompensate(_ =>
+                .Compensate(_ =>
                 {
                     return GetIconFallback(GetFallbackIconFromResources);
                 })
-                .OnFailure(error =>
+                .TapError(error =>
                 {
                     Log.Warning(error);
                 });
@@ -35,11 +35,11 @@ namespace ZenveVia.Common.Tools
         public static Result<ImageSource> GetIconForWpf()
         {
             return GetWpfIconFromCustomer()
-                .OnFailureCompensate(_ =>
+                .Compensate(_ =>
                 {
                     return GetWpfIconFallback(GetFallbackIconFromResources);
                 })
-                .OnFailure(error =>
+                .TapError(error =>
                 {
                     Log.Warning(error);
                 });
@@ -72,15 +72,15 @@ namespace ZenveVia.Common.Tools
         {
             if (TryLoadWpfLogoFromProgramData(out var logo))
             {
-                return Result.Ok(logo);
+                return Result.Success(logo);
             }
 
             if (TryLoadFallbackWpfLogo(out logo))
             {
-                return Result.Ok(logo);
+                return Result.Success(logo);
             }
 
-            return Result.Fail<BitmapImage>("Can't load logo");
+            return Result.Failure<BitmapImage>("Can't load logo");
         }
 
         private static Stream GetFallbackIconFromResources() 
@@ -110,17 +110,17 @@ namespace ZenveVia.Common.Tools
                 var fallBackLogoStream = fallbackResourceStreamFunc();
                 if (fallBackLogoStream == null)
                 {
-                    return Result.Fail<Icon>($"Can't load fallback icon, stream is null");
+                    return Result.Failure<Icon>($"Can't load fallback icon, stream is null");
                 }
 
                 // The icon may keep reading from this stream, so the stream is left open.
                 var icon = new Icon(fallBackLogoStream);
-                return Result.Ok(icon);
+                return Result.Success(icon);
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while getting icon fallback");
-                return Result.Fail<Icon>(e.Message);
+                return Result.Failure<Icon>(e.Message);
             }
         }
 
@@ -132,7 +132,7 @@ namespace ZenveVia.Common.Tools
                 var icoPath = PathUtils.ToProgramDataPath(@"\Images\logo.ico");
                 if (!File.Exists(icoPath))
                 {
-                    return Result.Fail<Icon>($"logo.ico not found");
+                    return Result.Failure<Icon>($"logo.ico not found");
                 }
 
                 // Opened with ReadWrite sharing so another process holding the file open does not
@@ -142,18 +142,18 @@ namespace ZenveVia.Common.Tools
                     FileAccess.Read,
                     FileShare.ReadWrite))
                 {
-                    return Result.Ok(new Icon(stream));
+                    return Result.Success(new Icon(stream));
                 }
             }
             catch (ArgumentException e)
             {
                 Log.Warning(e, "It's valid ico probably");
-                return Result.Fail<Icon>("Invalid ico");
+                return Result.Failure<Icon>("Invalid ico");
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while using ico from customer");
-                return Result.Fail<Icon>("Invalid ico");
+                return Result.Failure<Icon>("Invalid ico");
             }
         }
 
@@ -164,7 +164,7 @@ namespace ZenveVia.Common.Tools
                 var fallBackLogoStream = fallbackResourceStreamFunc();
                 if (fallBackLogoStream == null)
                 {
-                    return Result.Fail<ImageSource>($"Can't load fallback icon, stream is null");
+                    return Result.Failure<ImageSource>($"Can't load fallback icon, stream is null");
                 }
 
                 BitmapImage fallbackLogoBitmapImage = new BitmapImage();
@@ -181,12 +181,12 @@ namespace ZenveVia.Common.Tools
                 // such as the WpfDispatcher thread.
                 fallbackLogoBitmapImage.Freeze();
 
-                return Result.Ok((ImageSource)fallbackLogoBitmapImage);
+                return Result.Success((ImageSource)fallbackLogoBitmapImage);
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while getting icon fallback");
-                return Result.Fail<ImageSource>(e.Message);
+                return Result.Failure<ImageSource>(e.Message);
             }
         }
 
@@ -197,7 +197,7 @@ namespace ZenveVia.Common.Tools
                 var icoPath = PathUtils.ToProgramDataPath(@"\Images\logo.ico");
                 if (!File.Exists(icoPath))
                 {
-                    return Result.Fail<ImageSource>($"logo.ico not found");
+                    return Result.Failure<ImageSource>($"logo.ico not found");
                 }
 
                 using (var stream = new FileStream(icoPath,
@@ -218,18 +218,18 @@ namespace ZenveVia.Common.Tools
                     logoBitmapImage.EndInit();
                     logoBitmapImage.Freeze();
 
-                    return Result.Ok((ImageSource)logoBitmapImage);
+                    return Result.Success((ImageSource)logoBitmapImage);
                 }
             }
             catch (ArgumentException e)
             {
                 Log.Warning(e, "It's valid ico probably");
-                return Result.Fail<ImageSource>("Invalid ico");
+                return Result.Failure<ImageSource>("Invalid ico");
             }
             catch (Exception e)
             {
                 Log.Error(e, "Error while using ico from customer");
-                return Result.Fail<ImageSource>("Invalid ico");
+                return Result.Failure<ImageSource>("Invalid ico");
             }
         }
 

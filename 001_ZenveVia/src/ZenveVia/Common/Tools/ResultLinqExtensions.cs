@@ -18,17 +18,17 @@ namespace ZenveVia.Common.Tools
         {
             // Lazy: the action runs only when the sequence is enumerated, and again on every
             // enumeration.
-            return results.Select(result => result.OnSuccess(action));
+            return results.Select(result => result.Tap(action));
         }
 
         public static IEnumerable<Result<T2>> Map<T, T2>(this IEnumerable<Result<T>> source, Func<T, T2> map)
         {
-            return source.Select(item => item.IsFailure ? Result.Fail<T2>(item.Error) : Result.Ok(map(item.Value)));
+            return source.Select(item => item.IsFailure ? Result.Failure<T2>(item.Error) : Result.Success(map(item.Value)));
         }
 
         public static IEnumerable<Result<T2>> Bind<T, T2>(this IEnumerable<Result<T>> source, Func<T, Result<T2>> bind)
         {
-            return source.Select(item => item.IsFailure ? Result.Fail<T2>(item.Error) : bind(item.Value));
+            return source.Select(item => item.IsFailure ? Result.Failure<T2>(item.Error) : bind(item.Value));
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace ZenveVia.Common.Tools
         {
             // Failures are discarded as well as successes of the wrong type; the cast goes through
             // object because T1 and T2 are unrelated generic parameters.
-            return source.Where(result => result.IsSuccess && result.Value is T2).Select(result => Result.Ok((T2)(object)result.Value) );
+            return source.Where(result => result.IsSuccess && result.Value is T2).Select(result => Result.Success((T2)(object)result.Value) );
         }
     }
 }

@@ -59,12 +59,12 @@ namespace ZenveVia.Common.Tools
             try
             {
                 serviceName = sc.ServiceName;
-                return Result.Ok(sc.StartType == ServiceStartMode.Disabled);
+                return Result.Success(sc.StartType == ServiceStartMode.Disabled);
             }
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, messageTemplate: "Error while checking {serviceName} service status", serviceName);
-                return Result.Fail<bool>(ex.Message);
+                return Result.Failure<bool>(ex.Message);
             }
         }
 
@@ -74,12 +74,12 @@ namespace ZenveVia.Common.Tools
             {
                 // Service names are compared ignoring case; a null or unknown name simply yields
                 // false, not a failure.
-                return Result.Ok(ServiceController.GetServices().Any(sc => string.Equals(sc.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase)));
+                return Result.Success(ServiceController.GetServices().Any(sc => string.Equals(sc.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase)));
             }
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, messageTemplate: "Error while checking if {serviceName} exists", serviceName);
-                return Result.Fail<bool>(ex.Message);
+                return Result.Failure<bool>(ex.Message);
             }
         }
 
@@ -87,7 +87,7 @@ namespace ZenveVia.Common.Tools
         {
             // No try/catch here, so a missing service or access error escapes as an exception
             // rather than a failed Result.
-            return Result.Ok(sc.Status == ServiceControllerStatus.Running);
+            return Result.Success(sc.Status == ServiceControllerStatus.Running);
         }
 
         public static Result TryStart(this ServiceController sc, TimeSpan timeout)
@@ -110,12 +110,12 @@ namespace ZenveVia.Common.Tools
                 // service later reaches Running.
                 sc.WaitForStatus(ServiceControllerStatus.Running, timeout);
                 Serilog.Log.Debug(messageTemplate: "Service {serviceName} started", serviceName);
-                return Result.Ok();
+                return Result.Success();
             }
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, "Error while trying to start service {serviceName}", serviceName);
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
         }
 
@@ -137,12 +137,12 @@ namespace ZenveVia.Common.Tools
                 Serilog.Log.Debug(messageTemplate: "Service {serviceName} is stopping", serviceName);
                 sc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
                 Serilog.Log.Debug(messageTemplate: "Service {serviceName} stopped", serviceName);
-                return Result.Ok();
+                return Result.Success();
             }
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, "Error while trying to stop service {serviceName}", serviceName);
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
         }
 
@@ -158,12 +158,12 @@ namespace ZenveVia.Common.Tools
                 servInstaller.ServiceName = serviceName;
                 // A null saved state is passed because no install state is kept for this service.
                 servInstaller.Uninstall(null);
-                return Result.Ok();
+                return Result.Success();
             }
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, "Error while uninstalling {serviceName} service", serviceName);
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
         }
 
@@ -206,12 +206,12 @@ namespace ZenveVia.Common.Tools
                     throw new Exception("Failed to update service configuration for service \"" + serviceName + "\". ChangeServiceConfig returned error " + err);
                 }
 
-                return Result.Ok();
+                return Result.Success();
             }
             catch (Exception ex)
             {
                 Serilog.Log.Error(ex, "Error while trying to change service start type");
-                return Result.Fail(ex.Message);
+                return Result.Failure(ex.Message);
             }
             finally
             {

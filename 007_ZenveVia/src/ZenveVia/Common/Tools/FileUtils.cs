@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Security.AccessControl;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace ZenveVia.Common.Tools
 {
@@ -311,6 +314,98 @@ namespace ZenveVia.Common.Tools
 			var driveInfo = new DriveInfo(root[0].ToString());
 			return driveInfo.AvailableFreeSpace;
 		}
+
+		public static void CopyFile(string sourceFileName, string destFileName, bool overwrite)
+		{
+			File.Copy(sourceFileName, destFileName, overwrite);
+		}
+
+		public static void MoveDirectory(string sourceDirName, string destDirName)
+		{
+			Directory.Move(sourceDirName, destDirName);
+		}
+
+		public static string ReadAllText(string path, FileShare fileShare)
+		{
+			using (var fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, fileShare))
+			using (var streamReader = new StreamReader(fileStream))
+			{
+				return streamReader.ReadToEnd();
+			}
+		}
+
+		/// <summary>
+		/// Shares like ReadAllText: a file another process still writes can be read.
+		/// </summary>
+		public static Task<string> ReadAllTextAsync(string path) => ReadAllTextAsync(path, FileShare.ReadWrite);
+
+		public static async Task<string> ReadAllTextAsync(string path, FileShare fileShare)
+		{
+			using (var fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, fileShare, 4096, true))
+			using (var streamReader = new StreamReader(fileStream))
+			{
+				return await streamReader.ReadToEndAsync();
+			}
+		}
+
+		/// <summary>
+		/// The Encoding and async forms write like WriteAllText: missing folders are created and an
+		/// existing file is replaced.
+		/// </summary>
+		public static void WriteAllText(string path, string content, Encoding encoding)
+		{
+			CreateDirectoriesAlongFilePath(path);
+
+			using (var fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+			using (var streamWriter = new StreamWriter(fileStream, encoding))
+			{
+				streamWriter.Write(content);
+			}
+		}
+
+		public static async Task WriteAllTextAsync(string path, string content, Encoding encoding)
+		{
+			CreateDirectoriesAlongFilePath(path);
+
+			using (var fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None, 4096, true))
+			using (var streamWriter = new StreamWriter(fileStream, encoding))
+			{
+				await streamWriter.WriteAsync(content);
+			}
+		}
+
+		public static async Task WriteAllBytesAsync(string path, byte[] bytes)
+		{
+			CreateDirectoriesAlongFilePath(path);
+
+			using (var fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None, 4096, true))
+			{
+				await fileStream.WriteAsync(bytes, 0, bytes.Length);
+			}
+		}
+
+		public static void WriteAllLines(string path, IEnumerable<string> lines, Encoding encoding)
+		{
+			WriteAllText(path, string.Concat(lines.Select(line => line + Environment.NewLine)), encoding);
+		}
+
+		public static Task WriteAllLinesAsync(string path, IEnumerable<string> lines, Encoding encoding)
+		{
+			return WriteAllTextAsync(path, string.Concat(lines.Select(line => line + Environment.NewLine)), encoding);
+		}
+
+		public static bool IsSymbolicLink(string path)
+		{
+			return (File.GetAttributes(path) & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint;
+		}
+
+		public static DirectorySecurity GetDirectoryAcl(string path) => Directory.GetAccessControl(path);
+
+		public static void SetDirectoryAcl(string path, DirectorySecurity acl) => Directory.SetAccessControl(path, acl);
+
+		public static FileSecurity GetFileAcl(string path) => File.GetAccessControl(path);
+
+		public static void SetFileAcl(string path, FileSecurity acl) => File.SetAccessControl(path, acl);
 
 		/// <summary>
 		/// Up to five attempts, with a one-second pause after every failure, so a file that never

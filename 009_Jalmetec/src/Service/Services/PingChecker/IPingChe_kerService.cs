@@ -5,7 +5,7 @@ namespace Jalmetec.Service.Services.PingChecker
     /// <summary>
     /// Runs the configured ping checks; the caller supplies the current set on every call.
     /// </summary>
-    public interface IPingCheсkerService
+    public interface IPingCheckerService
     {
         void DoChecks(PingCheck[] newPingChecks);
     }

@@ -110,7 +110,7 @@ namespace Jalmetec.Tools.Services
             }
 
             DownloadFile(uri)
-                .OnSuccessTry(tempFile =>
+                .TapTry(tempFile =>
                 {
                     var sourcePath = Path.Combine(basePath, file);
                     if (!sourcePath.DeleteFileIfExistSafe(out string error))
@@ -173,7 +173,7 @@ namespace Jalmetec.Tools.Services
                     return fileName;
                 }
 
-            }, logCategory: "DownloadFile");
+            }, false, "DownloadFile");
         }
     }
 }

@@ -105,11 +105,11 @@ namespace Jalmetec.Tools.Storage
                 return _emptyValue;
             }
 
-            // Deserialization errors become failures through OnSuccessTry. A null result, as from
+            // Deserialization errors become failures through MapTry. A null result, as from
             // a file holding only null, is replaced with the empty value, and so is a record whose
             // IsValid returns false.
-            var deserializedResult = readResult.OnSuccessTry(p => JsonConvert.DeserializeObject<T>(p, JsonSerializerSettings))
-                                               .OnSuccess(p =>
+            var deserializedResult = readResult.MapTry(p => JsonConvert.DeserializeObject<T>(p, JsonSerializerSettings))
+                                               .Map(p =>
                                                           {
                                                               if (p == null)
                                                               {
@@ -153,11 +153,11 @@ namespace Jalmetec.Tools.Storage
             // written before the old file is deleted and the temporary one moved into place. A
             // failure stops the chain and logs a warning. A failure after the delete leaves the
             // new state only in the temporary file.
-            return tempFileCleanupResult.OnSuccess(() => _filesService.WriteAllTextAsync(_fileNewPath, stateContent, Encoding.UTF8))
-                                        .OnSuccess(() => _filesService.DeleteFile(_filePath))
-                                        .OnSuccess(() => _filesService.MoveFile(_fileNewPath, _filePath))
-                                        .OnSuccess(() => _logger.Debug("{typeName} storage updated", _typeName))
-                                        .OnFailure(er => _logger.Warning("{typeName} storage failed to updated: {error}", _typeName, er));
+            return tempFileCleanupResult.Bind(() => _filesService.WriteAllTextAsync(_fileNewPath, stateContent, Encoding.UTF8))
+                                        .Bind(() => _filesService.DeleteFile(_filePath))
+                                        .Bind(() => _filesService.MoveFile(_fileNewPath, _filePath))
+                                        .Tap(() => _logger.Debug("{typeName} storage updated", _typeName))
+                                        .TapError(er => _logger.Warning("{typeName} storage failed to updated: {error}", _typeName, er));
         }
 
         public void Dispose()

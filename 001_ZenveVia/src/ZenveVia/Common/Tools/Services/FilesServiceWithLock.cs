@@ -39,17 +39,17 @@ namespace ZenveVia.Common.Tools.Services
         {
             if (!mutex.WaitOne(timeout))
             {
-                return Result.Fail<bool>("Failed to acquire the mutex within timeout.");
+                return Result.Failure<bool>("Failed to acquire the mutex within timeout.");
             }
 
             try
             {
                 var result = _fileService.WriteAllText(dataFilePath, data);
-                return result.IsSuccess ? Result.Ok(true) : Result.Fail<bool>(result.Error);
+                return result.IsSuccess ? Result.Success(true) : Result.Failure<bool>(result.Error);
             }
             catch (Exception ex)
             {
-                return Result.Fail<bool>("Failed to write file: " + ex.Message);
+                return Result.Failure<bool>("Failed to write file: " + ex.Message);
             }
             finally
             {
@@ -65,16 +65,16 @@ namespace ZenveVia.Common.Tools.Services
         {
             if (!mutex.WaitOne(timeout))
             {
-                return Result.Fail<Stream>("Failed to acquire the mutex within timeout.");
+                return Result.Failure<Stream>("Failed to acquire the mutex within timeout.");
             }
 
             try
             {
-                return Result.Ok(_fileService.OpenRead(localPath));
+                return Result.Success(_fileService.OpenRead(localPath));
             }
             catch (Exception ex)
             {
-                return Result.Fail<Stream>(ex.ToString());
+                return Result.Failure<Stream>(ex.ToString());
             }
             finally
             {
@@ -91,7 +91,7 @@ namespace ZenveVia.Common.Tools.Services
         {
             if (!mutex.WaitOne(timeout))
             {
-                return Result.Fail<bool>("Failed to acquire the mutex within timeout.");
+                return Result.Failure<bool>("Failed to acquire the mutex within timeout.");
             }
 
             try
@@ -118,7 +118,7 @@ namespace ZenveVia.Common.Tools.Services
                     }
                 }
 
-                return Result.Ok(true);
+                return Result.Success(true);
             }
             catch (CryptographicException)
             {
@@ -126,7 +126,7 @@ namespace ZenveVia.Common.Tools.Services
             }
             catch (Exception ex)
             {
-                return Result.Fail<bool>($"Failed to process stream: {ex}");
+                return Result.Failure<bool>($"Failed to process stream: {ex}");
             }
             finally
             {
@@ -143,7 +143,7 @@ namespace ZenveVia.Common.Tools.Services
         {
             if (!mutex.WaitOne(timeout))
             {
-                return Result.Fail<bool>("Failed to acquire the mutex within timeout.");
+                return Result.Failure<bool>("Failed to acquire the mutex within timeout.");
             }
 
             try
@@ -175,7 +175,7 @@ namespace ZenveVia.Common.Tools.Services
                     // least-recently-used ordering in cleanup both rely on.
                     _fileService.GetFileInfo(inputFile).LastAccessTimeUtc = DateTime.UtcNow; // Update the last access time
 
-                    return Result.Ok(true);
+                    return Result.Success(true);
                 }
             }
             catch (CryptographicException)
@@ -184,7 +184,7 @@ namespace ZenveVia.Common.Tools.Services
             }
             catch (Exception ex)
             {
-                return Result.Fail<bool>($"Failed to process stream: {ex}");
+                return Result.Failure<bool>($"Failed to process stream: {ex}");
             }
             finally
             {
@@ -196,7 +196,7 @@ namespace ZenveVia.Common.Tools.Services
         {
             if (!mutex.WaitOne(timeout))
             {
-                return Result.Fail<bool>("Failed to acquire the mutex within timeout.");
+                return Result.Failure<bool>("Failed to acquire the mutex within timeout.");
             }
 
             try
@@ -208,13 +208,13 @@ namespace ZenveVia.Common.Tools.Services
                 // reports success even when both steps fail.
                 _fileService.DeleteDirectory(path)
                 .MapError($"Can't delete directory {path}")
-                .OnFailureCompensate(() => _fileService.MoveDirectory(path, tempPath)).MapError($"Can't move directory {path} to temp directory");
+                .Compensate(_ => _fileService.MoveDirectory(path, tempPath)).MapError($"Can't move directory {path} to temp directory");
 
-                return Result.Ok(true);
+                return Result.Success(true);
             }
             catch (Exception ex)
             {
-                return Result.Fail<bool>($"Failed to delete the folder: {ex}");
+                return Result.Failure<bool>($"Failed to delete the folder: {ex}");
             }
             finally
             {
@@ -226,25 +226,25 @@ namespace ZenveVia.Common.Tools.Services
         {
             if (!mutex.WaitOne(timeout))
             {
-                return Result.Fail<bool>("Failed to acquire the mutex within timeout.");
+                return Result.Failure<bool>("Failed to acquire the mutex within timeout.");
             }
 
             try
             {
                 // A failed delete is logged here and also returned to the caller.
                 var deleteResult = _fileService.DeleteFile(file)
-                    .OnFailure(_ => Log.Warning($"Failed to delete {file}"));
+                    .TapError(_ => Log.Warning($"Failed to delete {file}"));
 
                 if (deleteResult.IsSuccess)
                 {
-                    return Result.Ok(true);
+                    return Result.Success(true);
                 }
 
-                return Result.Fail<bool>($"Failed to delete file {file}: {deleteResult.Error}");
+                return Result.Failure<bool>($"Failed to delete file {file}: {deleteResult.Error}");
             }
             catch (Exception ex)
             {
-                return Result.Fail<bool>($"Failed to delete file {file}: {ex}");
+                return Result.Failure<bool>($"Failed to delete file {file}: {ex}");
             }
             finally
             {

@@ -108,7 +108,7 @@ namespace ZenveVia.Common.Tools.Threading
             {
                 try
                 {
-                    return Result.Ok(action(input));
+                    return Result.Success(action(input));
                 }
                 catch (ThreadAbortException ex) when (GetAbortReason(Thread.CurrentThread) == context.Cookie)
                 {
@@ -125,7 +125,7 @@ namespace ZenveVia.Common.Tools.Threading
                     // mode.
                     settings.Callback?.Invoke(new StackTrace(ex, fNeedFileInfo: false));
 
-                    return Result.Fail<TResult, ThreadAbortException>(ex);
+                    return Result.Failure<TResult>(ex.Message);
                 }
             }
         }

@@ -64,8 +64,8 @@ public class EncryptionSecretManager(IFilesService filesService) : IEncryptionSe
 
     private void CreateCryptoKeyFile()
     {
-        using var aes = new AesCng();
-        // AesCng defaults to a 256-bit key, so the master key is 32 random bytes.
+        using var aes = Aes.Create();
+        // Aes defaults to a 256-bit key, so the master key is 32 random bytes.
         aes.GenerateKey();
         var cryptoKey = aes.Key;
     

@@ -66,18 +66,18 @@ namespace ZenveVia.Common.Tools.Services.FileDownloadService
                 if (result.IsSuccess)
                 {
                     Log.Debug("File " + url + " has been successfully added to the cache.");
-                    return Result.Ok(true);
+                    return Result.Success(true);
                 }
                 else
                 {
                     Log.Error("An error occurred during adding " + url + " to local cache: " + result.Error);
-                    return Result.Fail<bool>(result.Error);
+                    return Result.Failure<bool>(result.Error);
                 }
             }
             else
             {
                 Log.Error("An error occurred downloading file with ETag: " + downloadResult.Error);
-                return Result.Fail<bool>(downloadResult.Error);
+                return Result.Failure<bool>(downloadResult.Error);
             }
         }
 
@@ -87,11 +87,11 @@ namespace ZenveVia.Common.Tools.Services.FileDownloadService
 
             if (!result.IsSuccess)
             {
-                return Result.Fail<bool>(result.Error);
+                return Result.Failure<bool>(result.Error);
             }
             else
             {
-                return Result.Ok(true);
+                return Result.Success(true);
             }
         }
 

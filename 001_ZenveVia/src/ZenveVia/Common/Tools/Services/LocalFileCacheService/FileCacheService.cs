@@ -108,7 +108,7 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
 
                 if (!encryptionResult.IsSuccess)
                 {
-                    return Result.Fail<bool>("Error writing cache file: " + dataFilePath + " - " + encryptionResult.Error);
+                    return Result.Failure<bool>("Error writing cache file: " + dataFilePath + " - " + encryptionResult.Error);
                 }
 
                 // Hashed from the plaintext source so it can be compared directly with the output
@@ -133,21 +133,21 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
 
                 if (!metaDataWriteResult.IsSuccess)
                 {
-                    return Result.Fail<bool>("Error writing meta data file: " + metaDataWriteResult.Error);
+                    return Result.Failure<bool>("Error writing meta data file: " + metaDataWriteResult.Error);
                 }
 
-                return Result.Ok(true);
+                return Result.Success(true);
             }
             catch (CryptographicException ex)
             {
                 // An encryption failure wipes both the cache and the key folder, so the next
                 // attempt starts from fresh state.
                 ClearCache();
-                return Result.Fail<bool>("Error encrypting file: " + ex.ToString());
+                return Result.Failure<bool>("Error encrypting file: " + ex.ToString());
             }
             catch (Exception ex)
             {
-                return Result.Fail<bool>("Error adding file to cache: " + ex.ToString());
+                return Result.Failure<bool>("Error adding file to cache: " + ex.ToString());
             }
         }
 
@@ -171,21 +171,21 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
                 if (!_filesService.FileExists(dataFilePath).Value
                     || !_filesService.FileExists(metaDataFilePath).Value)
                 {
-                    return Result.Fail<CachedItemInfo>("File not found.");
+                    return Result.Failure<CachedItemInfo>("File not found.");
                 }
 
                 // Expiry is based on the .dat file's access time, which successful decryption
                 // refreshes.
                 if (IsExpired(dataFilePath))
                 {
-                    return Result.Fail<CachedItemInfo>("File has expired.");
+                    return Result.Failure<CachedItemInfo>("File has expired.");
                 }
 
                 var streamResult = _filesServiceWithLock.OpenRead(metaDataFilePath, _mutex, _mutexTimeout);
 
                 if (!streamResult.IsSuccess)
                 {
-                    return Result.Fail<CachedItemInfo>(streamResult.Error);
+                    return Result.Failure<CachedItemInfo>(streamResult.Error);
                 }
 
                 using var stream = streamResult.Value;
@@ -198,14 +198,14 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
 
                 if (metadata == null)
                 {
-                    return Result.Fail<CachedItemInfo>("Failed to load metadata.");
+                    return Result.Failure<CachedItemInfo>("Failed to load metadata.");
                 }
 
-                return Result.Ok(new CachedItemInfo(CacheStatus.Ok, metadata));
+                return Result.Success(new CachedItemInfo(CacheStatus.Ok, metadata));
             }
             catch (Exception ex)
             {
-                return Result.Fail<CachedItemInfo>("Error retrieving file from cache: " + ex.ToString());
+                return Result.Failure<CachedItemInfo>("Error retrieving file from cache: " + ex.ToString());
             }
         }
 
@@ -227,14 +227,14 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
 
                 if (!fileMetadata.IsSuccess)
                 {
-                    return Result.Fail<bool>(fileMetadata.Error);
+                    return Result.Failure<bool>(fileMetadata.Error);
                 }
 
                 var fileCheckSum = GetFileCheckSum(outputPath);
 
                 if (fileCheckSum.IsSuccess && fileCheckSum.Value == fileMetadata.Value.MetaData.CheckSum)
                 {
-                    return Result.Ok(true);
+                    return Result.Success(true);
                 }
 
                 return _filesServiceWithLock.DecryptFileAndSave(
@@ -251,11 +251,11 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
                 // An entry that cannot be decrypted is removed, so the next download repopulates
                 // it.
                 DeleteFilePair(new FileInfo(dataFilePath));
-                return Result.Fail<bool>("Error getting cached file due to decryption issue: " + ex.ToString());
+                return Result.Failure<bool>("Error getting cached file due to decryption issue: " + ex.ToString());
             }
             catch (Exception ex)
             {
-                return Result.Fail<bool>("Error retrieving file: " + ex.ToString());
+                return Result.Failure<bool>("Error retrieving file: " + ex.ToString());
             }
         }
 
@@ -273,19 +273,19 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
             var existsResult = _filesService.FileExists(file);
             if (!existsResult.IsSuccess)
             {
-                return Result.Fail<string>(existsResult.Error);
+                return Result.Failure<string>(existsResult.Error);
             }
 
             var result = _filesService.TryOpenRead(file);
 
             if (!result.IsSuccess)
             {
-                return Result.Fail<string>(result.Error);
+                return Result.Failure<string>(result.Error);
             }
 
             using (var fileStream = result.Value)
             {
-                return Result.Ok(HashUtilities.ComputeHash(fileStream, HashingAlgorithm.SHA1).ToBase64());
+                return Result.Success(HashUtilities.ComputeHash(fileStream, HashingAlgorithm.SHA1).ToBase64());
             }
         }
 

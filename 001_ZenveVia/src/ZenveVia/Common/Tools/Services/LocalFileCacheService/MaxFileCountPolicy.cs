@@ -17,9 +17,9 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
         /// <param name="filesToDelete"></param>
         public override void ApplyRetention(List<FileInfo> files, List<FileInfo> filesToDelete)
         {
-            // Counts filesToDelete entries, including ones that are not in files; First throws if
-            // no candidate remains.
-            while (files.Count - filesToDelete.Count > _settings.MaxFileCount)
+            // Only files not chosen yet count, so files already dropped by an earlier policy do not
+            // make room twice.
+            while (files.Count(f => !filesToDelete.Contains(f)) > _settings.MaxFileCount)
             {
                 filesToDelete.Add(files.First(f => !filesToDelete.Contains(f)));
             }

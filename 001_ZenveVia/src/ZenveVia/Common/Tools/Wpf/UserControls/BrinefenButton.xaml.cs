@@ -17,8 +17,8 @@ namespace ZenveVia.Common.Tools.Wpf.UserControls
         /// Registered as attached properties, so the static accessors below work on any element,
         /// such as one inside a style template; a change triggers a re-render.
         /// </summary>
-        public static readonly DependencyProperty ActiveBackgroundProperty = DependencyProperty.RegisterAttached(nameof(ActiveBackground), typeof(Brush), typeof(BrinefenButton), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
-        public static readonly DependencyProperty ActiveBorderBrushProperty = DependencyProperty.RegisterAttached(nameof(ActiveBorderBrush), typeof(Brush), typeof(BrinefenButton), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+        public static readonly DependencyProperty ActiveBackgroundProperty = DependencyProperty.RegisterAttached("ActiveBackground", typeof(Brush), typeof(BrinefenButton), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+        public static readonly DependencyProperty ActiveBorderBrushProperty = DependencyProperty.RegisterAttached("ActiveBorderBrush", typeof(Brush), typeof(BrinefenButton), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public BrinefenButton()
         {

@@ -27,7 +27,7 @@ namespace Jalmetec
     /// This is the tray form for requesting service. It shows the shop branding and contact footer,
     /// prefills the customer details and exposes the remote tools through the tray menu.
     /// </summary>
-    public class frmRequest : MetroForm
+    public class frmRequestService : MetroForm
     {
         public string aboutIcon = "About";
         public string requestIcon = "Request Service";
@@ -76,8 +76,14 @@ namespace Jalmetec
 
         private IContainer components;
 
-        public frmRequest(string msg, string trigger_id, bool closable = false)
+        private readonly Shop shop;
+        private readonly Device device;
+
+        public frmRequestService(Shop shop, Device device, string msg = "", string trigger_id = null, bool closable = true)
         {
+            this.shop = shop;
+            this.device = device;
+
             try
             {
                 InitializeComponent();
@@ -106,7 +112,6 @@ namespace Jalmetec
             {
                 // This is a separate try so that the customer details are still prefilled when
                 // form creation or branding failed above.
-                var device = StaticResolver.UserRequestService.Device;
                 txtClientName.Text = device.CustomerName;
                 txtClientEmail.Text = device.CustomerEmail;
                 txtClientNumber.Text = device.CustomerPhoneNumber;
@@ -119,7 +124,7 @@ namespace Jalmetec
             // This runs last and outside both try blocks, so the form icon is set even when
             // everything above threw.
             BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources)
-                .OnSuccess(icon => Icon = icon); // fallback for any failure cases
+                .Tap(icon => Icon = icon); // fallback for any failure cases
         }
 
         /// <summary>
@@ -131,13 +136,11 @@ namespace Jalmetec
             // leaves the earlier values in place.
             try
             {
-                var shop = StaticResolver.UserRequestService.Shop;
-
                 load_context_menus();
                 metroStyleManager1.Style = (MetroColorStyle)shop.BrandingColor;
                 Text = shop.Name;
                 company_name = shop.Name;
-                install_date = StaticResolver.UserRequestService.Device.InstallDate;
+                install_date = device.InstallDate;
 
                 // The labels are hidden only when all five fields equal "". A null field does not
                 // count as empty.
@@ -247,7 +250,7 @@ namespace Jalmetec
                 notifyIcon1 = new NotifyIcon(mnuComponents);
 
                 BrandingUtils.GetIcon(AppResourceUtils.GetFallbackIconFromResources)
-                    .OnSuccess(icon => notifyIcon1.Icon = icon);
+                    .Tap(icon => notifyIcon1.Icon = icon);
                 notifyIcon1.ContextMenu = contextMenu1;
                 notifyIcon1.Text = company_name + " " + requestIcon;
                 notifyIcon1.Visible = true;
@@ -340,7 +343,7 @@ namespace Jalmetec
         {
             try
             {
-                metroStyleManager1.Style = (MetroColorStyle)StaticResolver.UserRequestService.Shop.BrandingColor;
+                metroStyleManager1.Style = (MetroColorStyle)shop.BrandingColor;
                 loadLanguage();
                 // Translations longer than 20 characters use the small font, because the button is
                 // capped at 250 pixels wide.
@@ -417,7 +420,17 @@ namespace Jalmetec
                 return;
             }
 
+            // The message goes with the trigger id the form was opened for (0 when opened by hand),
+            // then the contact fields are saved on the device.
+            if (!StaticResolver.UserRequestService.SendMessage(txtMessage.Text, trigger_id, out _))
+            {
+                MetroMessageBox.Show(this, msgboxInternet, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                return;
+            }
 
+            StaticResolver.UserRequestService.UpdateCustomerContacts(txtClientName.Text, txtClientEmail.Text, txtClientNumber.Text);
+            MetroMessageBox.Show(this, msgboxRequestSent, "", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            Close();
         }
 
         private void txtClientEmail_Click(object sender, EventArgs e)
@@ -500,7 +513,6 @@ namespace Jalmetec
                 // This check matches the one in update_form. When there is no shop name or
                 // address, the height is cut to 566, which ends just above the grey footer that
                 // starts at y=568 within the 727-high client area.
-                var shop = StaticResolver.UserRequestService.Shop;
                 if (shop.Name == "" && shop.StreetAddress == "" && shop.CityAddress == "" && shop.ZipAddress == "" && shop.StateAddress == "")
                 {
                     Size = new Size(549, 566);
@@ -524,7 +536,7 @@ namespace Jalmetec
             {
                 var language = StaticResolver.UserRequestService.GetLanguage();
 
-                ResourceManager res_man = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(frmRequest).Assembly);
+                ResourceManager res_man = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(frmRequestService).Assembly);
 
                 //set current UI culture
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(language);
@@ -571,7 +583,7 @@ namespace Jalmetec
 
             try
             {
-                ResourceManager res_man = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(frmRequest).Assembly);
+                ResourceManager res_man = new ResourceManager("Jalmetec.App.WinFormStrings", typeof(frmRequestService).Assembly);
 
                 //set current UI culture
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(language);
@@ -600,7 +612,7 @@ namespace Jalmetec
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmRequest));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmRequestService));
             this.lblTriggerMsg = new MetroFramework.Controls.MetroLabel();
             this.btnRequestCall = new MetroFramework.Controls.MetroButton();
             this.lblCustomerPhone = new MetroFramework.Controls.MetroLabel();

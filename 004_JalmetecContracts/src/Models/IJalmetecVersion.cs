@@ -1,0 +1,7 @@
+namespace Jalmetec.Contracts.Models
+{
+    public interface IJalmetecVersion
+    {
+        string Version { get; }
+    }
+}

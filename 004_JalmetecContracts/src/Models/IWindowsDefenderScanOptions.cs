@@ -1,0 +1,7 @@
+namespace Jalmetec.Contracts.Models
+{
+    public interface IWindowsDefenderScanOptions
+    {
+        MwdScanType ScanType { get; }
+    }
+}

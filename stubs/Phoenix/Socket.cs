@@ -1,6 +1,7 @@
 // Stand-in for the Phoenix channels client library (not served here): the socket and its channels. Connect opens
 // "<url>/websocket?vsn=2.0.0&<params>" through the websocket factory, sends a heartbeat on the "phoenix" topic every
-// 30 s, and after a close it did not ask for opens a new websocket 5 s later (raising OnOpen again). The server drops
+// 30 s, and after a close it did not ask for opens a new websocket 5 s later (raising OnOpen again; a failed
+// try is tried again 5 s on). Connect passes on what the factory throws. The server drops
 // a connection's channels when it closes, so the socket forgets them then and callers make new ones on OnOpen.
 // Replies (phx_reply) reach the push with the same ref; every message reaches the handlers its channel set for its event.
 using System;
@@ -149,7 +150,34 @@ namespace Phoenix
             OnOpen?.Invoke();
         }
 
-        private void Heartbeat() => Push(null, "heartbeat", new JObject());
+        // Timer callbacks: an exception there would end the process.
+        private void Heartbeat()
+        {
+            try
+            {
+                Push(null, "heartbeat", new JObject());
+            }
+            catch (Exception)
+            {
+                // The websocket is closing; its close callback takes over.
+            }
+        }
+
+        private void Reopen()
+        {
+            try
+            {
+                Open();
+            }
+            catch (Exception)
+            {
+                lock (sync)
+                {
+                    reconnect?.Dispose();
+                    reconnect = uri == null ? null : new Timer(_ => Reopen(), null, ReconnectAfter, Timeout.InfiniteTimeSpan);
+                }
+            }
+        }
 
         private void Closed(IWebsocket ws)
         {
@@ -164,7 +192,7 @@ namespace Phoenix
                 StopTimers();
                 channels.Clear();
                 pending.Clear();
-                reconnect = new Timer(_ => Open(), null, ReconnectAfter, Timeout.InfiniteTimeSpan);
+                reconnect = new Timer(_ => Reopen(), null, ReconnectAfter, Timeout.InfiniteTimeSpan);
             }
         }
 

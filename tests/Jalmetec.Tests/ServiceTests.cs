@@ -11,7 +11,7 @@ using Jalmetec.Service.Services;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
-using ZenveVia.Common.Tools.WCF;
+using Jalmetec.App.ServiceCommunication;
 
 namespace Jalmetec.Tests
 {
@@ -27,17 +27,18 @@ namespace Jalmetec.Tests
         private static readonly string ProductKey =
             (Environment.Is64BitOperatingSystem ? @"SOFTWARE\Wow6432Node\ZenveVia\" : @"SOFTWARE\ZenveVia\") + @"Jalmetec\";
 
-        /// <summary>
-        /// The tray app's client path (UserRequestReliableService is this over the same endpoint
-        /// name; the tray's exe is not referenced here).
-        /// </summary>
-        private sealed class UserRequestClient : ReliableService<IUserRequestService>
+        static ServiceTests()
         {
-            public UserRequestClient() : base(new ChannelFactory<IUserRequestService>("UserRequestEndpoint"))
-            {
-            }
+            // As the tray's Program.Main: Mono's WCF finds the contract in the contracts' assembly.
+            AppDomain.CurrentDomain.TypeResolve += (s, e) => typeof(IUserRequestService).Assembly;
+        }
 
-            public T Call<T>(Func<IUserRequestService, T> call) => TryCall(call);
+        /// <summary>
+        /// The tray app's own client.
+        /// </summary>
+        private sealed class UserRequestClient : UserRequestReliableService
+        {
+            public T Call<T>(Func<IUserRequestService, T> call) => call(this);
         }
 
         [Fact]

@@ -97,6 +97,9 @@ namespace Jalmetec.App
         public static void Main(string[] args)
         {
             NativeConsole console = null;
+            // Under Mono a WCF call made on a thread that holds the WinForms synchronization context
+            // can wait for ever for a completion posted back to that same thread: the tray keeps none.
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
             Logger.ConfigureLocal(false, typeof(Program).GetAssemblyVersion());
             Log.Debug("Starting the App ...");
             Log.Information("OS: {osBit}, {processName}: {intPtrBit} ({envProcessBit})",
@@ -152,6 +155,10 @@ namespace Jalmetec.App
                 return;
             }
             
+            // Mono's WCF looks for the contract that the config names in every loaded assembly, and
+            // this exe's WPF types do not load there: the contracts' own assembly answers first.
+            AppDomain.CurrentDomain.TypeResolve += (s, e) => typeof(Jalmetec.Contracts.IUserRequestService).Assembly;
+
             // Polls the local service once a second until it returns a device UUID. After about 61
             // failed attempts (roughly a minute) the app logs a fatal error and exits. Only
             // EndpointNotFoundException is retried; any other exception escapes Main.
@@ -225,8 +232,15 @@ namespace Jalmetec.App
                     new PowerShellScriptRunner());
 
             // WPF resources must be loaded before any WPF window, such as the request form, is
-            // created.
-            AppResourceUtils.LoadWpfResources();
+            // created. Under Mono the WPF assemblies are absent: the WinForms tray goes on without them.
+            try
+            {
+                AppResourceUtils.LoadWpfResources();
+            }
+            catch (System.IO.FileNotFoundException e)
+            {
+                Log.Warning("WPF resources are not loaded: {error}", e.Message);
+            }
 
             if (showRequest)
             {

@@ -11,14 +11,14 @@ public static class RegistryHandler
     private static RegistryKey? regKey;
     private static RegistryKey? regKeyReadOnly;
 
-    public static RegistryKey RegKey => regKey ??= Registry.LocalMachine.CreateSubKey(ProductKey);
+    public static RegistryKey RegKey => Registry.LocalMachine.CreateSubKey(ProductKey);
 
     public static RegistryKey RegKeyReadOnly => regKeyReadOnly ??= Registry.LocalMachine.OpenSubKey(ProductKey, false);
 
     public static string ProductKey =>
         Environment.Is64BitOperatingSystem
-            ? @"SOFTWARE\Wow6432Node\ZenveVia\" + ProductNameProvider.Instanse.Name + @"\"
-            : @"SOFTWARE\ZenveVia\" + ProductNameProvider.Instanse.Name + @"\";
+            ? @"SOFTWARE\Wow6432Node\ZenveVia\" + ProductNameProvider.Instanse.MainName + @"\"
+            : @"SOFTWARE\ZenveVia\" + ProductNameProvider.Instanse.MainName + @"\";
 
     public static string read_key(string key, string @default = "")
     {

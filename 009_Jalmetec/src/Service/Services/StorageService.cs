@@ -14,6 +14,7 @@ namespace Jalmetec.Service.Services
     {
         private const string ShopKey = "shop";
         private const string ShopNameKey = "shop_name";
+        private const string UninstallCodeKey = "uninstall_code";
         private const string PatchManagementSettingsKey = "patch_management_settings";
         private const string ManagedAntiVirusSettingsKey = "managed_av_settings";
         private const string WindowsPatchManagementSettingsKey = "windows_patch_management_settings";
@@ -81,6 +82,7 @@ namespace Jalmetec.Service.Services
         {
             Current._registry.SetProductValue(ShopKey, JsonConvert.SerializeObject(shop));
             Current._registry.SetProductValue(ShopNameKey, shop?.Name);
+            Current._registry.SetProductValue(UninstallCodeKey, Current.UninstallCode);
         }
 
         private T Read<T>(string name) where T : class

@@ -25,7 +25,7 @@ namespace ZenveVia.Common.Tools
             ZenveViaKey = zenveViaKey ?? str1;
             // The product key sits under the ZenveVia key, named after the main product name,
             // unless a productKey is passed in.
-            ProductKey = productKey ?? ZenveViaKey + "\\" + ProductNameProvider.Instanse.MainName + "\\";
+            ProductKey = productKey ?? ZenveViaKey + ProductNameProvider.Instanse.MainName + "\\";
 
             // The root stays LocalMachine unless a root key is passed in, which lets another hive
             // or key be used.

@@ -25,8 +25,8 @@ namespace Jalmetec.Tests
     public class ChatAndFormsTests : IDisposable
     {
         private const string ApiKey = "chat-tests-key";
-        private readonly int _port = FreePort();
-        private readonly int _chatPort = FreePort();
+        private readonly int _port = ProgramRunner.FreePort();
+        private readonly int _chatPort = ProgramRunner.FreePort();
         private readonly Process _server;
         private readonly string _uuid;
 
@@ -34,7 +34,7 @@ namespace Jalmetec.Tests
         {
             _server = Process.Start(new ProcessStartInfo("mono",
                 $"\"{ProgramRunner.PathOf("ServerStandIn.exe")}\" {_port} {ApiKey} --chat-port {_chatPort}") { UseShellExecute = false });
-            _uuid = CreateDevice();
+            _uuid = ProgramRunner.CreateDevice(_port, ApiKey);
         }
 
         public void Dispose()
@@ -128,35 +128,6 @@ namespace Jalmetec.Tests
             var timeout = new CancellationTokenSource(20000);
             timeout.Token.Register(() => next.TrySetException(new TimeoutException()));
             return next.Task;
-        }
-
-        private string CreateDevice()
-        {
-            using (var web = new WebClient())
-            {
-                for (var i = 0; ; i++)
-                {
-                    try
-                    {
-                        var answer = web.UploadString($"http://127.0.0.1:{_port}/device_api/device",
-                            new JObject { ["shop_api_key"] = ApiKey, ["device"] = new JObject() }.ToString());
-                        return (string)JObject.Parse(answer)["uuid"];
-                    }
-                    catch (WebException) when (i < 60)
-                    {
-                        Thread.Sleep(500);
-                    }
-                }
-            }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>

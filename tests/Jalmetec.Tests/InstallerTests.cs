@@ -26,10 +26,7 @@ namespace Jalmetec.Tests
 
         public InstallerTests()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = ProgramRunner.FreePort();
             _url = $"http://127.0.0.1:{port}";
             _server = Process.Start(new ProcessStartInfo("mono", $"\"{ProgramRunner.PathOf("ServerStandIn.exe")}\" {port} {Key}")
             {

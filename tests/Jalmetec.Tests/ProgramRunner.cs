@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Newtonsoft.Json.Linq;
 
 namespace Jalmetec.Tests
 {
@@ -10,6 +14,38 @@ namespace Jalmetec.Tests
     public static class ProgramRunner
     {
         public static string PathOf(string fileName) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// A device created on the server stand-in at port, waiting for it to come up; its uuid.
+        /// </summary>
+        public static string CreateDevice(int port, string apiKey)
+        {
+            using (var web = new WebClient())
+            {
+                for (var i = 0; ; i++)
+                {
+                    try
+                    {
+                        var answer = web.UploadString($"http://127.0.0.1:{port}/device_api/device",
+                            new JObject { ["shop_api_key"] = apiKey, ["device"] = new JObject() }.ToString());
+                        return (string)JObject.Parse(answer)["uuid"];
+                    }
+                    catch (WebException) when (i < 60)
+                    {
+                        Thread.Sleep(500);
+                    }
+                }
+            }
+        }
 
         public static (int ExitCode, string Output) Run(string exe, string arguments, int timeoutMs = 120000)
         {

@@ -44,13 +44,13 @@ namespace Jalmetec.Tests
         [Fact]
         public void TheTrayReadsTheStoredDeviceAndShopAndItsMessageReachesTheServer()
         {
-            var port = FreePort();
+            var port = ProgramRunner.FreePort();
             var standIn = Start("mono", $"\"{ProgramRunner.PathOf("ServerStandIn.exe")}\" {port} {ApiKey}");
             var folder = LayOut($"http://127.0.0.1:{port}");
             Process service = null;
             try
             {
-                var uuid = CreateDevice(port);
+                var uuid = ProgramRunner.CreateDevice(port, ApiKey);
                 var registry = new BrinefenRegistryService();
                 registry.SetUuid(uuid);
                 registry.SetProductValue("OwnerName", "Ann Example");
@@ -100,7 +100,7 @@ namespace Jalmetec.Tests
         [Fact]
         public void AMessageToAnUnreachableServerFailsAndTheServiceStaysUp()
         {
-            var folder = LayOut($"http://127.0.0.1:{FreePort()}");
+            var folder = LayOut($"http://127.0.0.1:{ProgramRunner.FreePort()}");
             var service = StartService(folder);
             try
             {
@@ -174,26 +174,6 @@ namespace Jalmetec.Tests
             }
         }
 
-        private static string CreateDevice(int port)
-        {
-            using (var web = new WebClient())
-            {
-                for (var i = 0; ; i++)
-                {
-                    try
-                    {
-                        var answer = web.UploadString($"http://127.0.0.1:{port}/device_api/device",
-                            new JObject { ["shop_api_key"] = ApiKey, ["device"] = new JObject() }.ToString());
-                        return (string)JObject.Parse(answer)["uuid"];
-                    }
-                    catch (WebException) when (i < 60)
-                    {
-                        Thread.Sleep(500);
-                    }
-                }
-            }
-        }
-
         private static JArray Received(int port)
         {
             using (var web = new WebClient())
@@ -202,13 +182,5 @@ namespace Jalmetec.Tests
             }
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
     }
 }

@@ -40,7 +40,7 @@ namespace Jalmetec.Tests
     {
         public const string ApiKey = "tray-tests-key";
         private static readonly string[] Values = { "UUID", "OwnerName", "OwnerContact", "OwnerPhone", "language", "shop", "shop_name", "remote_apps" };
-        public readonly int Port = Tray.FreePort();
+        public readonly int Port = ProgramRunner.FreePort();
         public readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
         public readonly string Uuid;
         private readonly IDisposable _name = Tray.AsTheTrayApp();
@@ -49,7 +49,7 @@ namespace Jalmetec.Tests
         public TrayFixture()
         {
             _standIn = Tray.Start("mono", $"\"{ProgramRunner.PathOf("ServerStandIn.exe")}\" {Port} {ApiKey}");
-            Uuid = CreateDevice();
+            Uuid = ProgramRunner.CreateDevice(Port, ApiKey);
             var registry = new BrinefenRegistryServiceNew();
             registry.SetUuid(Uuid);
             registry.SetProductValue("OwnerName", "Ann Example");
@@ -80,17 +80,6 @@ namespace Jalmetec.Tests
             using (var web = new WebClient())
             {
                 return JArray.Parse(web.DownloadString($"http://127.0.0.1:{Port}/_received"));
-            }
-        }
-
-        private string CreateDevice()
-        {
-            using (var web = new WebClient())
-            {
-                string answer = null;
-                Tray.WaitFor(() => (answer = web.UploadString($"http://127.0.0.1:{Port}/device_api/device",
-                    new JObject { ["shop_api_key"] = ApiKey, ["device"] = new JObject() }.ToString())) != null);
-                return (string)JObject.Parse(answer)["uuid"];
             }
         }
 
@@ -356,14 +345,6 @@ namespace Jalmetec.Tests
         public static Process Start(string fileName, string arguments) =>
             Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false });
 
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private sealed class Restore : IDisposable
         {

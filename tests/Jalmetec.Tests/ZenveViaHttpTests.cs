@@ -21,12 +21,7 @@ namespace Jalmetec.Tests
 
         public ZenveViaHttpTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
-            _baseUri = new Uri($"http://127.0.0.1:{port}/");
+            _baseUri = new Uri($"http://127.0.0.1:{ProgramRunner.FreePort()}/");
             _listener.Prefixes.Add(_baseUri.ToString());
             _listener.Start();
         }

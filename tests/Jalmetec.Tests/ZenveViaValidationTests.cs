@@ -34,6 +34,32 @@ namespace Jalmetec.Tests
             }
         }
 
+        private class PrefilledViewModel : ValidationViewModelBase
+        {
+            public PrefilledViewModel()
+            {
+                AddRule(() => Name, name => !string.IsNullOrWhiteSpace(name), "Required");
+            }
+
+            public string Name
+            {
+                get => Get(() => Name, "Ann Example");
+                set => Set(() => Name, value);
+            }
+        }
+
+        [Fact]
+        public void ARequiredFieldPrefilledByItsDefaultPasses()
+        {
+            var viewModel = new PrefilledViewModel();
+            Assert.Equal("Ann Example", viewModel.Name);
+
+            Assert.True(viewModel.Validate());
+
+            viewModel.Name = "";
+            Assert.False(viewModel.Validate());
+        }
+
         [Fact]
         public void ARuleShowsItsMessageOnlyOnceTheFieldChanged()
         {

@@ -98,8 +98,9 @@ namespace Jalmetec.App
         {
             NativeConsole console = null;
             // Under Mono a WCF call made on a thread that holds the WinForms synchronization context
-            // can wait for ever for a completion posted back to that same thread: the tray keeps none.
-            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+            // can wait for ever for a completion posted back to that same thread: there the tray keeps none.
+            if (Type.GetType("Mono.Runtime") != null)
+                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
             Logger.ConfigureLocal(false, typeof(Program).GetAssemblyVersion());
             Log.Debug("Starting the App ...");
             Log.Information("OS: {osBit}, {processName}: {intPtrBit} ({envProcessBit})",

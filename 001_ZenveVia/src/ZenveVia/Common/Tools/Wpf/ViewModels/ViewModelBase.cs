@@ -17,11 +17,23 @@ namespace ZenveVia.Common.Tools.Wpf.ViewModels
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// defaultValue is returned until the property is first set.
+        /// defaultValue is returned until the property is first set; a default other than default(T)
+        /// is kept, so a later Get without it (a validation rule's) gives the same value.
         /// </summary>
         protected T Get<T>(Expression<Func<T>> path, T defaultValue = default)
         {
-            return _values.TryGetValue(GetPropertyName(path), out var value) ? (T)value : defaultValue;
+            var name = GetPropertyName(path);
+            if (_values.TryGetValue(name, out var value))
+            {
+                return (T)value;
+            }
+
+            if (!Equals(defaultValue, default(T)))
+            {
+                _values[name] = defaultValue;
+            }
+
+            return defaultValue;
         }
 
         protected virtual void Set<T>(Expression<Func<T>> path, T value)

@@ -100,7 +100,9 @@ namespace Jalmetec.App
             // Under Mono a WCF call made on a thread that holds the WinForms synchronization context
             // can wait for ever for a completion posted back to that same thread: there the tray keeps none.
             if (Type.GetType("Mono.Runtime") != null)
+            {
                 System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+            }
             Logger.ConfigureLocal(false, typeof(Program).GetAssemblyVersion());
             Log.Debug("Starting the App ...");
             Log.Information("OS: {osBit}, {processName}: {intPtrBit} ({envProcessBit})",

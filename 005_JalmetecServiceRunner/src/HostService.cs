@@ -124,7 +124,7 @@ namespace Jalmetec.Service.Runner
 
         public ProjectInstaller()
         {
-            var entryAssemblyFileName = Path.GetFileName(Assembly.GetEntryAssembly().Location);
+            var entryAssemblyFileName = Path.GetFileName(typeof(ProjectInstaller).Assembly.Location);
             var rootName = entryAssemblyFileName.Split('.').FirstOrDefault();
 
             try
@@ -136,6 +136,7 @@ namespace Jalmetec.Service.Runner
             }
             catch (Exception ex)
             {
+                Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), rootName, "logs"));
                 File.WriteAllText(
                     Path.Combine(
                         Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),

@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using Jalmetec.Contracts.Models;
 using Jalmetec.Contracts.Models.OsPatching;
 using Jalmetec.Contracts.Models.ResourceMonitoring;
+using Jalmetec.Contracts.Models.SystemInfo;
 using Jalmetec.Contracts.Models.WatchdogConfig;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -141,6 +142,31 @@ namespace Jalmetec.Tests
             Assert.Equal(ProcessServiceState.Unknown, options.ProcessMonitors.Single().AlertIf);
             Assert.Null(options.SystemTrayMenuItems.Single().ContactFormPolicy.OtherFieldRequirements);
             Assert.Equal(EmsisoftScanSchedule.ScanFrequency.None, options.EmsisoftScanSchedules.Single().Frequency);
+        }
+
+        [Fact]
+        public void AScheduleWithMoreFieldsThanTheClassIsReadWhole()
+        {
+            var scan = JsonConvert.DeserializeObject<EmsisoftScanSchedule>(@"{ ""name"": ""Nightly"", ""created"": ""today"",
+                ""id"": ""s1"", ""freq"": ""daily"", ""scan_type"": ""malware"", ""week_day"": ""0"", ""day_hour"": ""2"",
+                ""quarantine"": ""0"", ""silent"": ""1"" }");
+            Assert.Equal(2, scan.DayHour);
+            Assert.True(scan.Silent);
+        }
+
+        [Fact]
+        public void DiskSpaceReadsBackOverWcfAndJson()
+        {
+            var space = new SystemInformation { SystemDiskSpace = new SpaceInfo(500107862016, 250053931008) };
+            var serializer = new DataContractSerializer(typeof(SystemInformation));
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, space);
+                stream.Position = 0;
+                Assert.Equal("465", ((SystemInformation)serializer.ReadObject(stream)).SystemDiskSpace.SizeGb);
+            }
+            var json = JsonConvert.DeserializeObject<SpaceInfo>(JsonConvert.SerializeObject(space.SystemDiskSpace));
+            Assert.Equal(("465", "232", 50), (json.SizeGb, json.FreeGb, json.FreePercent));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Jalmetec.Contracts.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -17,11 +16,9 @@ namespace Jalmetec.Contracts.JsonConverters {
         reader = JObject.Load( reader ).CreateReader();
         reader.Read();
 
-        PropertyInfo[] props = typeof( EmsisoftScanSchedule ).GetProperties();
-        int counter = 0;
         EmsisoftScanSchedule scan = new EmsisoftScanSchedule();
 
-        while( reader.Read() && counter++ < props.Length ) {
+        while( reader.Read() ) {
           if( reader.TokenType != JsonToken.PropertyName )
             break;
 

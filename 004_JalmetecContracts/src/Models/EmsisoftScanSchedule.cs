@@ -6,8 +6,7 @@ namespace Jalmetec.Contracts.Models
 {
     /// <summary>
     /// One scheduled Emsisoft scan. The server sends every value as a string ("1"/"0" for the
-    /// flags), which EmsisoftScanScheduleConverter reads; it reads at most as many properties as
-    /// this class has.
+    /// flags), which EmsisoftScanScheduleConverter reads.
     /// </summary>
     [DataContract]
     [JsonConverter(typeof(EmsisoftScanScheduleConverter))]

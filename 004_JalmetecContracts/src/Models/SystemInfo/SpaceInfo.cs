@@ -7,13 +7,13 @@ namespace Jalmetec.Contracts.Models.SystemInfo
 	public class SpaceInfo
 	{
 		[DataMember(Name = "size_gb")]
-		public string SizeGb { get; }
+		public string SizeGb { get; private set; }
 
 		[DataMember(Name = "free_gb")]
-		public string FreeGb { get; }
+		public string FreeGb { get; private set; }
 
 		[DataMember(Name = "free_percent")]
-		public int FreePercent { get; }
+		public int FreePercent { get; private set; }
 
 		public SpaceInfo() { }
 

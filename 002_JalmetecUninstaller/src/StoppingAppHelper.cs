@@ -59,7 +59,14 @@ namespace Jalmetec.Uninstaller
                 // Jalmetec.App.Runner is the process name for the Jalmetec.App
                 foreach (var process in Process.GetProcessesByName($"{this.productName}.App.Runner"))
                 {
-                    process.Kill();
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch (Exception ex)
+                    {
+                        this.logger.Error(ex, "Error stopping Jalmetec.App.Runner.");
+                    }
                 }
             }
             catch (Exception ex)
@@ -97,6 +104,10 @@ namespace Jalmetec.Uninstaller
                 {
                     this.logger.Information("The service is stopped by sc.exe.");
                 }
+            }
+            catch (InvalidOperationException ex)
+            {
+                this.logger.Information($"The service is not stopped, it is not installed. {ex.Message}");
             }
         }
     }

@@ -60,8 +60,15 @@ namespace Jalmetec.Uninstaller
 				var processes = Process.GetProcessesByName(productName + ".App.Runner");
 				foreach (var process in processes)
 				{
-					// A failed Kill ends the loop, and the remaining processes are left running.
-					process.Kill();
+					// A failed Kill is logged, and the remaining processes are still killed.
+					try
+					{
+						process.Kill();
+					}
+					catch (Exception e)
+					{
+						logger.Error(e, "Error stopping Jalmetec.App.Runner.");
+					}
 				}
 			}
 			catch (Exception e)
@@ -74,8 +81,8 @@ namespace Jalmetec.Uninstaller
 		{
 			try
 			{
-				// Only a timeout falls back to sc.exe stop; other exceptions reach the caller of
-				// Stop.
+				// Only a timeout falls back to sc.exe stop; a service that is not installed is only
+				// logged, and other exceptions reach the caller of Stop.
 				using (var sc = new ServiceController(productName))
 				{
 					if (sc.Status == ServiceControllerStatus.Running || sc.Status == ServiceControllerStatus.StartPending)
@@ -100,6 +107,10 @@ namespace Jalmetec.Uninstaller
 				{
 					logger.Information("The service is stopped by sc.exe.");
 				}
+			}
+			catch (InvalidOperationException invalidOperationException)
+			{
+				logger.Information("The service is not stopped, it is not installed. " + invalidOperationException.Message);
 			}
 		}
 	}

@@ -490,7 +490,7 @@ namespace ZenveVia.Common.Tools
 
 			if (lastException != null)
 			{
-				throw new Exception("Error deleting directory " + directoryPath, lastException);
+				throw new IOException("Error deleting directory " + directoryPath, lastException);
 			}
 
 			Directory.Delete(directoryPath, false);

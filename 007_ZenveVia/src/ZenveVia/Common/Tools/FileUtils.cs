@@ -295,7 +295,14 @@ namespace ZenveVia.Common.Tools
 			using (var fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 			{
 				var result = new byte[fileStream.Length];
-				fileStream.Read(result, 0, result.Length);
+				var count = 0;
+				int read;
+				while (count < result.Length && (read = fileStream.Read(result, count, result.Length - count)) > 0)
+				{
+					count += read;
+				}
+
+				Array.Resize(ref result, count);
 				return result;
 			}
 		}

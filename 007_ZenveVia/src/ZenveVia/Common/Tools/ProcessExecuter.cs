@@ -106,7 +106,11 @@ namespace ZenveVia.Common.Tools
 				}
 				else
 				{
-					process.Kill();
+					if (!process.HasExited)
+					{
+						process.Kill();
+					}
+
 					output = string.Empty;
 					return false;
 				}

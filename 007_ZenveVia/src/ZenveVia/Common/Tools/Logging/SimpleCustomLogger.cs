@@ -69,7 +69,7 @@ namespace ZenveVia.Common.Tools.Logging
 				return;
 			}
 
-			var timestamp = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss.fff zzz", CultureInfo.InvariantCulture);
+			var timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff zzz", CultureInfo.InvariantCulture);
 			var threadId = Thread.CurrentThread.ManagedThreadId;
 			var textToFile = exception == null
 				? string.Format("{0} [{1}] v{2} ({3}) {4}\r\n", timestamp, level, version, threadId, message)

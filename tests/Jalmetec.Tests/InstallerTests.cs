@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -9,6 +10,7 @@ using System.Threading;
 using LanlaLia;
 using LanlaLia.Services;
 using LanlaLia.Utils;
+using PeltaVio;
 using Xunit;
 
 namespace Jalmetec.Tests
@@ -111,6 +113,26 @@ namespace Jalmetec.Tests
                 progress.SetMessage("Checking requirements");
                 reboot.Show();
                 Assert.True(progress.Visible && reboot.Visible);
+            }
+        }
+
+        [Fact]
+        public void SavedTriggersTurnOffTheKnownOnesLeftOutOfTheSelection()
+        {
+            try
+            {
+                RegistryHandler.write_key("bsod_trigger", "True");
+
+                TriggersUtils.SaveTriggers(new InstallationConfig { Triggers = new List<string> { "app_crash" } });
+
+                Assert.Equal(("True", "False"), (RegistryHandler.read_key("app_crash_trigger"), RegistryHandler.read_key("bsod_trigger")));
+            }
+            finally
+            {
+                foreach (var trigger in new[] { "app_crash", "bsod", "defrag", "device_manager", "firewall", "low_hd_space", "no_av", "smart_failure" })
+                {
+                    RegistryHandler.delete_key(trigger + "_trigger");
+                }
             }
         }
 

@@ -58,10 +58,10 @@ namespace LanlaLia.Utils
                 }
                 else
                 {
-                    foreach (var trigger in installationConfig.Triggers)
+                    foreach (var trigger in Triggers)
                     {
                         PeltaVio.RegistryHandler.write_key(trigger + "_trigger",
-                            Triggers.Contains(trigger).ToString(), RegistryValueKind.String);
+                            installationConfig.Triggers.Contains(trigger).ToString(), RegistryValueKind.String);
                     }
                 }
             }

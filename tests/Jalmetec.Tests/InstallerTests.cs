@@ -149,6 +149,7 @@ namespace Jalmetec.Tests
 
             Assert.True(new JwtPayloadParser().TryParseJwtPayload(signed, out var payload));
             Assert.Equal(("shop-key", 12, 34), (payload.ApiKey, payload.CustomerId, payload.FolderId));
+            Assert.Equal(signed, JwtEncoder.EncodeJws(JwtEncoder.DecodeJws(signed)));
         }
     }
 }

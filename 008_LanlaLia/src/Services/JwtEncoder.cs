@@ -17,10 +17,11 @@ namespace LanlaLia.Services
                 throw new NotSupportedException("Supported only 3-part JWS Compact form");
             }
 
-            // Decodes the segments.
+            // Decodes the header and payload; the signature is binary, not text, so it stays in its
+            // base64url form.
             var headerString = Base64UrlEncoder.Decode(split[0]);
             var payloadString = Base64UrlEncoder.Decode(split[1]);
-            var signatureString = Base64UrlEncoder.Decode(split[2]);
+            var signatureString = split[2];
 
             return new JwtParts(headerString, payloadString, signatureString);
         }
@@ -29,7 +30,7 @@ namespace LanlaLia.Services
         {
             var header = Base64UrlEncoder.Encode(parts.Header);
             var payload = Base64UrlEncoder.Encode(parts.Payload);
-            var signature = Base64UrlEncoder.Encode(parts.Signature);
+            var signature = parts.Signature;
 
             return $"{header}.{payload}.{signature}";
         }

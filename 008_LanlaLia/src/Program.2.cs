@@ -69,21 +69,21 @@ namespace LanlaLia
                 // Parsing runs even when the embedded configuration failed, so that ConsoleMode
                 // and IsMigration are known before the error below is shown.
                 var parsingResult = TryParseCommands(args, configResult);
-                // When parsing fails, installationConfig may not hold a usable value, yet the
-                // embedded-config check below still reads it.
+                // When parsing fails, installationConfig is null, so the checks below read it
+                // with ?. and fall back to window mode and no migration prefix.
                 parsingResult.Deconstruct(out var success, out var failure, out var installationConfig, out var error);
 
                 if (configResult.IsFailure)
                 {
                     DebugHandler.ShowErrorAndCloseProcess(
-                        installationConfig.ConsoleMode,
+                        installationConfig?.ConsoleMode == true,
                         "Can't read embedded configuration, try re-download installer",
-                        installationConfig.IsMigration);
+                        installationConfig?.IsMigration);
                 }
 
                 if (failure)
                 {
-                    Log.Error(error, $"Installer{installationConfig.IsMigration}: Error when parsing command args");
+                    Log.Error(error, $"Installer{installationConfig?.IsMigration}: Error when parsing command args");
                     return 1;
                 }
 

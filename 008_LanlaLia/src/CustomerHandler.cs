@@ -64,10 +64,8 @@ namespace LanlaLia
 
                 while (!finished)
                 {
-                    // Each pass appends another offset parameter rather than replacing the
-                    // previous one, so the query grows with every page.
-                    call += $"&offset={offset}";
-                    WebSync.http_get(call);
+                    // Each pass asks for its own page: the offset goes on a fresh copy of the query.
+                    WebSync.http_get($"{call}&offset={offset}");
                     var customers = WebSync.readToken("customers");
                     // A missing "finished" token is read as "true", which stops the loop after
                     // that page.

@@ -184,7 +184,6 @@ namespace LanlaLia
 				DebugHandler.Write("Error installing Brinefen agent.", DebugType.ERROR, ex);
 				CleanupHelper.CleanupUnsuccessfulInstall(installPath);
 
-				ProcessUtils.KillProcessTree(Process.GetCurrentProcess());
 				return 1;
 			}
 			catch (Exception ex)

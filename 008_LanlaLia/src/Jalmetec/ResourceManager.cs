@@ -27,9 +27,9 @@ namespace Jalmetec
 
         public static void ExtractToFile(string resourceName, string filePath)
         {
-            // The stream is never disposed here; a missing resource throws before any file is
-            // touched.
-            var stream = typeof(ResourceManager).Assembly.GetManifestResourceStream(resourceName);
+            // The stream is disposed when the method ends, also when writing throws; a missing
+            // resource throws before any file is touched.
+            using var stream = typeof(ResourceManager).Assembly.GetManifestResourceStream(resourceName);
             if (stream == null)
             {
                 throw new Exception($"Resource {resourceName} is not found in {typeof(ResourceManager).Assembly.FullName}.");

@@ -54,10 +54,17 @@ namespace LanlaLia.Services
                     str += pad2;
                     break;
                 default:
-                    throw new FormatException("JWS part is not a valid base64url-encoded string.");
+                    return false;
             }
 
-            result = Convert.FromBase64String(str);
+            try
+            {
+                result = Convert.FromBase64String(str);
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
 
             return true;
         }

@@ -37,7 +37,7 @@ namespace Jalmetec {
 
                 // get settings and fail fast (or install) if empty
                 settings = StorageService.Current.PatchManagementSettings;
-                if (settings == null || settings.Upgrade == null || settings.Uninstall == null || ( settings.Upgrade.Length == 0 && settings.Uninstall.Length == 0 )) {
+                if (settings == null || ( (settings.Install?.Length ?? 0) == 0 && (settings.Upgrade?.Length ?? 0) == 0 && (settings.Uninstall?.Length ?? 0) == 0 )) {
                     SyncProgressService.Current.SetStatus("No applications to update, moving on", false);
                     return;
                 }

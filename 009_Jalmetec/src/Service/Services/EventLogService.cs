@@ -54,6 +54,7 @@ namespace Jalmetec.Service.Services
             var totalCounter = 0;
             var faultyCounter = 0;
             var lastAnalyzedEventLog = lastEventLogCheck;
+            var eventLogCheckStart = DateTime.Now;
 
             foreach (var logName in EventLog.GetEventLogs().Select(eventLog => eventLog.Log))
             {
@@ -61,9 +62,10 @@ namespace Jalmetec.Service.Services
                 {
                     // The checkpoint is converted to UTC because SystemTime in the query is
                     // compared as UTC. The comparison is strict, so an event created at exactly
-                    // the checkpoint time is skipped.
+                    // the checkpoint time is skipped. Every log is read up to the same start
+                    // time, so the checkpoint never passes an event that a log got after its read.
                     var timeCondition =
-                        $"*[System/TimeCreated[@SystemTime>'{lastEventLogCheck.ToUniversalTime():O}']]";
+                        $"*[System/TimeCreated[@SystemTime>'{lastEventLogCheck.ToUniversalTime():O}' and @SystemTime<='{eventLogCheckStart.ToUniversalTime():O}']]";
 
                     var eventLogQuery =
                         new EventLogQuery(logName, PathType.LogName, timeCondition);

@@ -189,7 +189,13 @@ namespace Jalmetec.Service.Services
 
             if (rmmStateChanged || initiator == SyncInitiator.LargeSync)
             {
-                await Configure(rmmPolicy, rmmStateChanged);
+                var configureR = await Configure(rmmPolicy, rmmStateChanged);
+                if (configureR.IsFailure && rmmStateChanged)
+                {
+                    // The RMM flag goes back, so the next sync sends the state-change event again.
+                    SetInstallFlags(installFlag ^ InstallFlags.ByUsRmm);
+                    return configureR;
+                }
             }
 
             return Result.Success();

@@ -8,6 +8,7 @@ using System.Threading;
 using Jalmetec.Contracts;
 using Jalmetec.Contracts.Models;
 using Jalmetec.Service.Services;
+using Jalmetec.Service.Utils;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -120,6 +121,22 @@ namespace Jalmetec.Tests
                 Stop(service);
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void AOneShotTimerReArmedFromItsCallbackFiresAgain()
+        {
+            var time = new FakeTime();
+            var fired = 0;
+            ITimer timer = null;
+            timer = time.CreateTimer(() =>
+            {
+                if (++fired == 1) timer.Change(TimeSpan.FromSeconds(1), Timeout.InfiniteTimeSpan);
+            }, TimeSpan.FromSeconds(1), Timeout.InfiniteTimeSpan);
+
+            time.Advance(TimeSpan.FromSeconds(1), 3);
+
+            Assert.Equal(2, fired);
         }
 
         /// <summary>

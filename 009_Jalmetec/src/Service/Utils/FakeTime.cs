@@ -89,7 +89,6 @@ namespace Jalmetec.Service.Utils
                     return;
                 }
 
-                _callback();
                 if (_period > 0)
                 {
                     // Catches up in one callback: with period 10 ticks, _next 100 and now 135,
@@ -99,10 +98,11 @@ namespace Jalmetec.Service.Utils
                 }
                 else
                 {
-                    // Zero or negative period means one-shot: after firing, the timer stays off
-                    // until Change is called again.
+                    // Zero or negative period means one-shot: the timer goes off before the
+                    // callback and stays off until Change is called again, also from the callback.
                     _disabled = true;
                 }
+                _callback();
             }
 
             public void Dispose()

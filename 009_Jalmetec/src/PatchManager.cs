@@ -183,7 +183,7 @@ namespace Jalmetec {
 
                     DebugHandler.write_debug("Checking for install");
 
-                    if ( !local_app_list.Contains(app) ) {
+                    if ( !Regex.IsMatch(local_app_list, "^" + Regex.Escape(app) + " ", RegexOptions.Multiline) ) {
 
                         DebugHandler.write_debug("app not found, adding to local list");
 
@@ -326,7 +326,7 @@ namespace Jalmetec {
                         DebugHandler.write_debug(line);
                         foreach (pm_status status in l)
                         {
-                            if ( line.Contains(status.name.ToLower()) ) {
+                            if ( line.StartsWith(status.name.ToLower() + " ") ) {
                                 string[] el = line.Split(' ');
                                 status.items.Add(el[1] ?? "");
                             }
@@ -450,7 +450,7 @@ namespace Jalmetec {
                     }
 
                     string valid;
-                    var is_upgrade = local_app_list.Contains(app);
+                    var is_upgrade = Regex.IsMatch(local_app_list, "^" + Regex.Escape(app) + " ", RegexOptions.Multiline);
                     if ( is_upgrade ) {
                         DebugHandler.write_debug("Upgrading...");
                         valid = "upgrade " + app + " -y";
@@ -531,6 +531,7 @@ namespace Jalmetec {
             }
             catch ( Exception e ) {
                 DebugHandler.write_debug("Copying directory: " + e.Message, DebugType.error);
+                throw;
             }
         }
     }

@@ -376,12 +376,11 @@ namespace Jalmetec.Service.Services
                 return Result.Success();
             }
 
-            ConfigureStreamer("rmm_code", policy.RmmCode);
-            ConfigureStreamer("req_perm", policy.AttendedAccess ? 1 : 0);
-            ConfigureStreamer("rmm_session_pwd_ttl", policy.StreamerPasswordTtlSeconds);
-            ConfigureStreamer("rmm_session_pwd", password);
-
-            return Result.Success();
+            return Result.Combine(
+                ConfigureStreamer("rmm_code", policy.RmmCode),
+                ConfigureStreamer("req_perm", policy.AttendedAccess ? 1 : 0),
+                ConfigureStreamer("rmm_session_pwd_ttl", policy.StreamerPasswordTtlSeconds),
+                ConfigureStreamer("rmm_session_pwd", password));
         }
 
         private Task<Result> Configure(SplashtopOptions policy, bool stateChanged)

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -192,6 +194,25 @@ namespace Jalmetec.Tests
         }
 
         [Fact]
+        public void AServiceWithADeviceNotYetRegisteredIsAskedAgainOnceASecond()
+        {
+            var asked = new List<DateTime>();
+            var field = typeof(StaticResolver).GetField("_userRequestService", BindingFlags.Static | BindingFlags.NonPublic);
+            var service = field.GetValue(null);
+            field.SetValue(null, new UnregisteredDeviceService(asked).GetTransparentProxy());
+            try
+            {
+                Tray.ClosingForms(() => Program.Main(new[] { "-d" }));
+            }
+            finally
+            {
+                field.SetValue(null, service);
+            }
+
+            Assert.True(asked[2] - asked[0] >= TimeSpan.FromSeconds(1.5), $"asked again after {asked[2] - asked[0]}");
+        }
+
+        [Fact]
         public void ARemoteApplicationItemRunsTheApplication()
         {
             var script = ProgramRunner.PathOf("tray-test.sh");
@@ -223,6 +244,34 @@ namespace Jalmetec.Tests
 
             Assert.ThrowsAny<TypeLoadException>(() => analysis.GetAwaiter().GetResult());
             Assert.Equal(before, StaticResolver.UserRequestService.GetLastAppCrashAnalysis());
+        }
+
+        /// <summary>
+        /// The tray's service while the device is not yet registered: its first three devices have
+        /// no id. Notes when the device is asked for.
+        /// </summary>
+        private sealed class UnregisteredDeviceService : RealProxy
+        {
+            private readonly List<DateTime> _asked;
+
+            public UnregisteredDeviceService(List<DateTime> asked) : base(typeof(IUserRequestService)) => _asked = asked;
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object answer = null;
+                if (call.MethodName == "get_Device")
+                {
+                    _asked.Add(DateTime.Now);
+                    answer = new Device { Uuid = _asked.Count < 4 ? "" : "registered" };
+                }
+                else if (call.MethodName == "get_Shop")
+                {
+                    answer = new Shop();
+                }
+
+                return new ReturnMessage(answer, null, 0, call.LogicalCallContext, call);
+            }
         }
 
         /// <summary>

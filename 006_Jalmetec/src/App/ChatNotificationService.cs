@@ -151,9 +151,11 @@ namespace Jalmetec.App
         /// </summary>
         private void ChatChannel_InteractionArchived(object sender, EventArgs e)
         {
-            // ChatWindow is not checked for null here, so an archive event with no open window
-            // throws.
-            ChatWindow.Closed -= ChatWindow_Closed;
+            // The archive event can also come while no chat window is open.
+            if (ChatWindow != null)
+            {
+                ChatWindow.Closed -= ChatWindow_Closed;
+            }
             ChatWindow = null;
         }
 

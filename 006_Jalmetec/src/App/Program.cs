@@ -164,7 +164,8 @@ namespace Jalmetec.App
 
             // Polls the local service once a second until it returns a device UUID. After about 61
             // failed attempts (roughly a minute) the app logs a fatal error and exits. Only
-            // EndpointNotFoundException is retried; any other exception escapes Main.
+            // EndpointNotFoundException is retried, and a device without a UUID counts as one; any
+            // other exception escapes Main.
             var i = 0;
             string uuid = String.Empty;
             string customerName = String.Empty;
@@ -177,6 +178,10 @@ namespace Jalmetec.App
                     uuid = device.Uuid;
                     customerName = device.CustomerName;
                     shopName = StaticResolver.UserRequestService.Shop.Name;
+                    if (String.IsNullOrEmpty(uuid))
+                    {
+                        throw new EndpointNotFoundException("The service has no registered device yet.");
+                    }
                 }
                 catch (EndpointNotFoundException exe)
                 {

@@ -149,6 +149,11 @@ namespace Jalmetec.App.ViewModels
 
         public AsyncRelayCommand SendRequestCommand => new AsyncRelayCommand(async _ => await SendRequest());
 
+        /// <summary>
+        /// Deletes the screenshot taken for this form, if it is still there.
+        /// </summary>
+        public void DeleteScreenshot() => new TempFile(_filesService, _screenshotPath).Dispose();
+
         private void FillExistingInfo(string name, string email, string phone)
         {
             _initialContactName = name;
@@ -177,44 +182,42 @@ namespace Jalmetec.App.ViewModels
             // returns.
             NotSendingRequest = false;
 
-            // TempFile is disposed when this block exits, whether the send succeeded or failed.
-            using (new TempFile(_filesService, _screenshotPath))
+            // The screenshot stays for a retry after a failed send; the window deletes it once it
+            // closes (DeleteScreenshot).
+            var contactInfoList = GetContactInfoDescription().ToList();
+            // An edited contact produces two blocks, joined by a separator line.
+            var contactDescription = string.Join("\n\n===========================\n\n", contactInfoList);
+
+            var description = $"Subject:\n{Subject}\n\nDescription:\n{Description}";
+
+            // The screenshot is attached only if it was requested and the file exists;
+            // otherwise null is passed.
+            var sent = await _userRequestService.SendBrinefenRequestService(Subject, 
+                description, _requestFormPolicy.TicketProblemType,  _requestFormPolicy.UserId , _requestFormPolicy.TicketTypeId, contactDescription,
+                TakeScreenshot && File.Exists(_screenshotPath) ? _screenshotPath : null, _requestFormPolicy.CustomFields);
+
+            NotSendingRequest = true;
+
+            // On failure the form stays open so the user can retry. The policy's error title
+            // and body replace the defaults only when they are non-blank.
+            if (!sent )
             {
-                var contactInfoList = GetContactInfoDescription().ToList();
-                // An edited contact produces two blocks, joined by a separator line.
-                var contactDescription = string.Join("\n\n===========================\n\n", contactInfoList);
-
-                var description = $"Subject:\n{Subject}\n\nDescription:\n{Description}";
-
-                // The screenshot is attached only if it was requested and the file exists;
-                // otherwise null is passed.
-                var sent = await _userRequestService.SendBrinefenRequestService(Subject, 
-                    description, _requestFormPolicy.TicketProblemType,  _requestFormPolicy.UserId , _requestFormPolicy.TicketTypeId, contactDescription,
-                    TakeScreenshot && File.Exists(_screenshotPath) ? _screenshotPath : null, _requestFormPolicy.CustomFields);
-
-                NotSendingRequest = true;
-
-                // On failure the form stays open so the user can retry. The policy's error title
-                // and body replace the defaults only when they are non-blank.
-                if (!sent )
+                if (IsUiAvailable)
                 {
-                    if (IsUiAvailable)
-                    {
-                        var msg = _requestFormPolicy?.DefaultError?.Body;
-                        var errorTitle = _requestFormPolicy?.DefaultError?.Title;
+                    var msg = _requestFormPolicy?.DefaultError?.Body;
+                    var errorTitle = _requestFormPolicy?.DefaultError?.Title;
 
-                        var errorMsg = !string.IsNullOrWhiteSpace(msg) ? msg : "There was a problem sending the request.  Try again or check your internet connection.";
-                        var title = !string.IsNullOrWhiteSpace(errorTitle) ? errorTitle : "Request Failed";
+                    var errorMsg = !string.IsNullOrWhiteSpace(msg) ? msg : "There was a problem sending the request.  Try again or check your internet connection.";
+                    var title = !string.IsNullOrWhiteSpace(errorTitle) ? errorTitle : "Request Failed";
 
-                        MessageBox.Show(errorMsg, title, MessageBoxButton.OK, MessageBoxImage.Error);
-                    }
+                    MessageBox.Show(errorMsg, title, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-                else
-                {
-                    // The confirmation window is shown before this form closes.
-                    StaticResolver.CreateFrmBrinefenRequestSuccess(_requestFormPolicy).Show();
-                    _close.Invoke();
-                }
+            }
+            else
+            {
+                // The confirmation window is shown before this form closes.
+                StaticResolver.CreateFrmBrinefenRequestSuccess(_requestFormPolicy).Show();
+                _close.Invoke();
             }
         }
 

@@ -41,6 +41,8 @@ namespace Jalmetec.App.Views
 			BrandingUtils.GetIconForWpf(AppResourceUtils.GetFallbackIconFromResources).Tap(icon => Icon = icon);
 
 			this.TypedDataContext = new BrinefenRequestFormViewModel(userRequestService, filesService, requestFormPolicy, this.Close);
+			// However the form closes, sent or not, its screenshot goes with it.
+			this.Closed += (sender, e) => this.TypedDataContext.DeleteScreenshot();
 
 			// The asterisks only label required fields. They do not validate anything.
 			if (requestFormPolicy.RequireName == true)

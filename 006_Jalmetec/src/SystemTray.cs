@@ -309,7 +309,10 @@ namespace Jalmetec
                 }
 
                 notifyIcon.Visible = false;
-                form.ShowDialog();
+                using (form)
+                {
+                    form.ShowDialog();
+                }
                 // This is skipped if ShowDialog throws, which leaves the icon hidden.
                 notifyIcon.Visible = true;
             }

@@ -289,7 +289,9 @@ namespace Jalmetec
                 // restart. If the file is missing, the built-in image stays.
                 if (File.Exists(logo_path))
                 {
+                    var previousLogo = picLogo.Image;
                     picLogo.Image = ImageUtils.LoadImage(logo_path);
+                    previousLogo?.Dispose();
                 }
 
                 // Opening the form by hand clears any trigger message so that no stale error text
@@ -335,8 +337,10 @@ namespace Jalmetec
             }
 
             Hide();
-            frmAbout about = new frmAbout(company_name, install_date);
-            about.ShowDialog();
+            using (frmAbout about = new frmAbout(company_name, install_date))
+            {
+                about.ShowDialog();
+            }
         }
 
         private void frmRequest_Load(object sender, EventArgs e)
@@ -605,6 +609,8 @@ namespace Jalmetec
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // The tray icon built in InitializeNotifyIcon belongs to this container.
+                mnuComponents?.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -55,7 +55,7 @@ namespace Jalmetec.App
             // Replaces the timer created by the field initializer; the Elapsed handler is attached
             // to this new instance.
             _typingTimer = new Timer(10000);
-            _typingTimer.AutoReset = true;
+            _typingTimer.AutoReset = false;
             _typingTimer.Elapsed += TypingTimer_Elapsed;
             _unavailableTimer.Elapsed += UnavailableTimer_Elapsed;
             _unavailableMessage = unavailableMessage;
@@ -89,7 +89,7 @@ namespace Jalmetec.App
             }
             catch (Exception e)
             {
-                Log.Error("ChatWindowViewModel: exception thrown in SendMessage. Error " + e + " : " + e.InnerException, e);
+                Log.Error(e, "ChatWindowViewModel: exception thrown in SendMessage.");
                 MessageBox.Show("There is a problem sending your chat message to the chat service at " + _shopName +
                     ". Please report this to your representative.");
             }

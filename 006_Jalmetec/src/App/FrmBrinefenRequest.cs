@@ -68,7 +68,7 @@ namespace Jalmetec.App
                 .Tap(brinefenContact =>
                 {
                     // This must be set before FillExistingInfo, which reads the flag to decide
-                    // whether to mark the email label.
+                    // whether to mark the phone label.
                     _hasBrinefenAssignedContact = true;
                     FillExistingInfo((brinefenContact.Name, brinefenContact.Email, brinefenContact.Phone));
                 })
@@ -89,9 +89,8 @@ namespace Jalmetec.App
                     // The flag is a nullable bool, so both null and false take the else branch.
                     if (_hasBrinefenAssignedContact == true)
                     {
-                        // This fails only when name and email are both blank. Either one filled
-                        // passes.
-                        if (string.IsNullOrWhiteSpace(nameTextBox.Text) &&
+                        // This fails when name or email is blank; the phone may stay empty.
+                        if (string.IsNullOrWhiteSpace(nameTextBox.Text) ||
                             string.IsNullOrWhiteSpace(emailTextBox.Text))
                         {
                             return Result.Failure("At least name and email should be filled");
@@ -99,10 +98,9 @@ namespace Jalmetec.App
                     }
                     else
                     {
-                        // This fails only when all three are blank. Any single field filled
-                        // passes.
-                        if (string.IsNullOrWhiteSpace(nameTextBox.Text) &&
-                            string.IsNullOrWhiteSpace(emailTextBox.Text) &&
+                        // This fails when any of the three is blank.
+                        if (string.IsNullOrWhiteSpace(nameTextBox.Text) ||
+                            string.IsNullOrWhiteSpace(emailTextBox.Text) ||
                             string.IsNullOrWhiteSpace(phoneTextBox.Text))
                         {
                             return Result.Failure("All contact info should be filled");
@@ -139,10 +137,11 @@ namespace Jalmetec.App
             phoneTextBox.Text = phone;
             _prepopulatedPhone = phone;
             
-            // Only contacts taken from the device customer fields get the email label marked.
+            // Only contacts taken from the device customer fields get the phone label marked, as
+            // they need all three fields; the designer marks name and email already.
             if (_hasBrinefenAssignedContact != true)
             {
-                emailLabel.Text += " *";
+                phoneLabel.Text += " *";
             }
         }
 
@@ -251,6 +250,8 @@ namespace Jalmetec.App
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // The screenshot goes with the form, also when it closes without a submit.
+                new TempFile(_filesService, _screenshotPath).Dispose();
             }
             base.Dispose(disposing);
         }

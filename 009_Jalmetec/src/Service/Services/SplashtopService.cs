@@ -192,8 +192,12 @@ namespace Jalmetec.Service.Services
                 var configureR = await Configure(rmmPolicy, rmmStateChanged);
                 if (configureR.IsFailure && rmmStateChanged)
                 {
-                    // The RMM flag goes back, so the next sync sends the state-change event again.
-                    SetInstallFlags(installFlag ^ InstallFlags.ByUsRmm);
+                    // The RMM flag goes back, so the next sync sends the state-change event again; a
+                    // streamer this sync installed keeps it, as no flag would tell it from the user's.
+                    if ((installFlag ^ InstallFlags.ByUsRmm) != InstallFlags.None)
+                    {
+                        SetInstallFlags(installFlag ^ InstallFlags.ByUsRmm);
+                    }
                     return configureR;
                 }
             }

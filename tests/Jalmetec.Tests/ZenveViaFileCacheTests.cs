@@ -19,7 +19,6 @@ namespace Jalmetec.Tests
         private string CachePath => Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Brinefen", "cache", _serviceFolder);
 
-        // The service is not disposed: its mutex is shared by every instance in the process.
         private FileCacheService CreateCache(RetentionSettings settings)
         {
             var filesService = new FilesService();
@@ -56,6 +55,35 @@ namespace Jalmetec.Tests
             var output = Path.Combine(_temp, "restored.png");
             Assert.True(cache.TryGetFile("http://127.0.0.1/logo.png", output).IsSuccess);
             Assert.Equal("logo content", File.ReadAllText(output));
+        }
+
+        [Fact]
+        public void AShorterFileReplacesALongerEntryWhole()
+        {
+            var cache = CreateCache(new RetentionSettings(60, 10, 1000000, false));
+            var source = Path.Combine(_temp, "logo.png");
+            foreach (var content in new[] { new string('x', 100), "logo" })
+            {
+                File.WriteAllText(source, content);
+                Assert.True(cache.AddFileToCache("http://127.0.0.1/logo.png", null, source).IsSuccess);
+            }
+
+            var output = Path.Combine(_temp, "restored.png");
+            Assert.True(cache.TryGetFile("http://127.0.0.1/logo.png", output).IsSuccess);
+            Assert.Equal("logo", File.ReadAllText(output));
+        }
+
+        [Fact]
+        public void DisposingOneCacheLeavesAnotherWorking()
+        {
+            CreateCache(new RetentionSettings(60, 10, 1000000, false)).Dispose();
+            var cache = CreateCache(new RetentionSettings(60, 10, 1000000, false));
+            var source = Path.Combine(_temp, "logo.png");
+            File.WriteAllText(source, "logo");
+
+            var added = cache.AddFileToCache("http://127.0.0.1/logo.png", null, source);
+
+            Assert.True(added.IsSuccess, added.IsFailure ? added.Error : null);
         }
 
         [Fact]

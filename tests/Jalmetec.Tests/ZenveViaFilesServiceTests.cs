@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Jalmetec.Tools;
 using Xunit;
 
@@ -15,6 +16,7 @@ namespace Jalmetec.Tests
         {
             public string Name { get; set; }
             public int Count { get; set; }
+            public bool Active { get; set; } = true;
         }
 
         public void Dispose()
@@ -28,13 +30,24 @@ namespace Jalmetec.Tests
         {
             var path = Path.Combine(_folder, "sub", "state.json");
 
-            _filesService.WriteJson(path, new State { Name = "a", Count = 2 });
+            _filesService.WriteJson(path, new State { Name = "a", Count = 2, Active = false });
 
             // Written in camelCase; the reader matches names regardless of case.
             Assert.Contains("\"count\": 2", File.ReadAllText(path));
             var state = _filesService.ReadJson<State>(path);
             Assert.Equal("a", state.Name);
             Assert.Equal(2, state.Count);
+            Assert.False(state.Active);
+        }
+
+        [Fact]
+        public async Task AJsonWriteThatFailsIsAFailure()
+        {
+            // The path is a folder, so no file can be written there.
+            Directory.CreateDirectory(_folder);
+
+            Assert.True(_filesService.TryWriteJson(_folder, new State()).IsFailure);
+            Assert.True((await _filesService.TryWriteJsonAsync(_folder, new State())).IsFailure);
         }
 
         [Fact]

@@ -167,15 +167,18 @@ public class FilesService : IFilesService
 
     public void WriteJson<T>(string path, T obj, Encoding encoding = null)
     {
-        // The Result from WriteAllText is discarded, so a failed write goes unnoticed here.
-        // TryWriteJson wraps this call and reports success even when the write failed, and only
-        // serialization errors surface.
-        WriteAllText(path, MakeJson(obj), encoding);
+        var (_, isFailure, error) = WriteAllText(path, MakeJson(obj), encoding);
+
+        if (isFailure)
+            throw new Exception(error);
     }
 
-    public Task WriteJsonAsync<T>(string path, T obj, Encoding encoding = null)
+    public async Task WriteJsonAsync<T>(string path, T obj, Encoding encoding = null)
     {
-        return WriteAllTextAsync(path, MakeJson(obj), encoding);
+        var (_, isFailure, error) = await WriteAllTextAsync(path, MakeJson(obj), encoding);
+
+        if (isFailure)
+            throw new Exception(error);
     }
 
     public Result TryWriteJson<T>(string path, T obj, Encoding encoding = null)
@@ -371,14 +374,14 @@ public class FilesService : IFilesService
     }
 
     /// <summary>
-    /// JSON is written with camelCase names, and nulls and default values (0, false) are left out.
-    /// The reader uses JsonConvert defaults, which match property names case-insensitively, so the
-    /// omitted members come back as defaults.
+    /// JSON is written with camelCase names, and nulls are left out. Default values (0, false) are
+    /// written, so a member whose initializer sets another value reads back as it was saved. The
+    /// reader uses JsonConvert defaults, which match property names case-insensitively.
     /// </summary>
     private static readonly JsonSerializerSettings JsonSerializerSettings = new()
     {
         ContractResolver = new CamelCasePropertyNamesContractResolver(),
         NullValueHandling = NullValueHandling.Ignore,
-        DefaultValueHandling = DefaultValueHandling.Ignore
+        DefaultValueHandling = DefaultValueHandling.Include
     };
 }

@@ -100,6 +100,9 @@ namespace ZenveVia.Common.Tools.Services
                 using (var destinationStream = _fileService.OpenWrite(outputFile, true))
                 using (var aesAlg = Aes.Create())
                 {
+                    // OpenWrite does not truncate, so a shorter ciphertext would otherwise leave
+                    // trailing bytes from a previous, longer file.
+                    destinationStream.SetLength(0);
                     byte[] key = _encryptionSecretManager.DeriveMasterKeyFromHkdf(encryptionInfo, 32);
                     aesAlg.Key = key;
                     // A fresh random IV per write means the same plaintext encrypts differently
@@ -204,13 +207,12 @@ namespace ZenveVia.Common.Tools.Services
                 // A unique temp name keeps repeated fallback moves from colliding with each other.
                 var tempPath = Path.Combine(Path.GetTempPath(), "TempDelete_" + Guid.NewGuid());
                 // If the delete fails, the directory is moved to temp instead, so the original
-                // path ends up empty either way. The chained result is not checked, so this method
-                // reports success even when both steps fail.
-                _fileService.DeleteDirectory(path)
+                // path ends up empty either way. When both steps fail, the move's error is returned.
+                var result = _fileService.DeleteDirectory(path)
                 .MapError($"Can't delete directory {path}")
                 .Compensate(_ => _fileService.MoveDirectory(path, tempPath)).MapError($"Can't move directory {path} to temp directory");
 
-                return Result.Success(true);
+                return result.IsSuccess ? Result.Success(true) : Result.Failure<bool>(result.Error);
             }
             catch (Exception ex)
             {

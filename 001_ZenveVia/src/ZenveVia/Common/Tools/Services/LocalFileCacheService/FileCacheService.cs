@@ -25,7 +25,7 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
         /// A named system-wide mutex, so separate processes and instances using this cache
         /// serialize their file access.
         /// </summary>
-        private static readonly Mutex _mutex = new(false, "FileCacheService");
+        private readonly Mutex _mutex = new(false, "FileCacheService");
 
         /// <summary>
         /// Combined with each data file path to derive a per-file key, so moving or renaming a .dat
@@ -262,8 +262,8 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
         public void Dispose()
         {
             cleanupTimer?.Dispose();
-            // The mutex is static and shared by all instances, so disposing one instance breaks
-            // the others in the same process.
+            // Each instance holds its own handle to the named mutex, so disposing it leaves the
+            // other instances working.
             _mutex.Dispose();
             GC.SuppressFinalize(this);
         }

@@ -59,12 +59,12 @@ namespace Jalmetec.Tests
             var server = AnswerOnce(200, "{\"message\":\"hi\"}");
 
             var (reply, response) = await HttpClientHelper.GetHttpClient()
-                .GetJsonAsync<Reply>(new Uri(_baseUri, "device_api/auth"), new { api_key = "k1", page = 2 });
+                .GetJsonAsync<Reply>(new Uri(_baseUri, "device_api/auth"), new { api_key = "k1+k2&x=#", page = 2 });
 
             Assert.Equal("hi", reply.Message);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             var request = await server;
-            Assert.Equal("/device_api/auth?api_key=k1&page=2", request.Url);
+            Assert.Equal("/device_api/auth?api_key=k1%2Bk2%26x%3D%23&page=2", request.Url);
             Assert.Equal("application/json", request.Accept);
         }
 

@@ -1,5 +1,7 @@
+using System.Net.Http;
 using Microsoft.Win32;
 using ZenveVia.Common.Tools;
+using ZenveVia.Common.Tools.PersistentWebCall;
 using Xunit;
 
 namespace Jalmetec.Tests
@@ -38,6 +40,25 @@ namespace Jalmetec.Tests
                 }
 
                 Assert.Equal("device-1", new RegistryService().GetUuid().Value);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(ZenveViaKey, false);
+            }
+        }
+
+        [Fact]
+        public void ARetriedWebCallReplacesItsStoredEntry()
+        {
+            try
+            {
+                var service = new RegistryService();
+                var call = new WebCall("http://127.0.0.1/device_api/device", HttpMethod.Put, "{}");
+                Assert.True(service.PersistWebCall(call).IsSuccess);
+
+                Assert.True(service.PersistWebCall(WebCall.IncreaseTimesTried(call)).IsSuccess);
+
+                Assert.Equal(1, Assert.Single(service.GetPersistedWebCalls().Value).TimesTried);
             }
             finally
             {

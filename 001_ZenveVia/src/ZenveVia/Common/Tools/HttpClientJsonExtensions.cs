@@ -244,7 +244,8 @@ namespace ZenveVia.Common.Tools
 			object? param)
 		{
 			// Every readable public property becomes one parameter: new { page = 2, size = 10 }
-			// gives "page=2&size=10". A null value leaves an empty value, as in "name=".
+			// gives "page=2&size=10". Values are escaped, and a null value leaves an empty value,
+			// as in "name=".
 			var propertyInfos = param?.GetType().GetProperties().Where(x => x.CanRead).ToList();
 			// With no object, or an object with no readable properties, the URL is returned
 			// unchanged.
@@ -253,7 +254,7 @@ namespace ZenveVia.Common.Tools
 				return url;
 			}
 
-			var queryParams = string.Join("&", propertyInfos.Select(x => string.Format("{0}={1}", x.Name, x.GetValue(param))));
+			var queryParams = string.Join("&", propertyInfos.Select(x => string.Format("{0}={1}", x.Name, Uri.EscapeDataString(Convert.ToString(x.GetValue(param))))));
 
 			return url.Combine("?" + queryParams);
 		}

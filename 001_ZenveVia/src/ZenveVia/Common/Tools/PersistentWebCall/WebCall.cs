@@ -43,12 +43,12 @@ namespace ZenveVia.Common.Tools.PersistentWebCall
         }
 
         /// <summary>
-        /// Returns a copy with the count raised by one rather than changing the original. It uses
-        /// the constructor that makes a new Guid, so the copy's Key differs from the original's.
+        /// Returns a copy with the count raised by one rather than changing the original. The copy
+        /// keeps the original's Key, so it stays the same logical call.
         /// </summary>
         public static WebCall IncreaseTimesTried(WebCall webCall)
         {
-            return new WebCall(webCall.Url, webCall.Method, webCall.Json, webCall.TimesTried + 1);
+            return new WebCall(webCall.Url, webCall.Method, webCall.Json, webCall.TimesTried + 1, webCall.Key);
         }
     }
 }

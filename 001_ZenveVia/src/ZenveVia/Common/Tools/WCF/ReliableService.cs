@@ -71,7 +71,8 @@ namespace ZenveVia.Common.Tools.WCF
                     }
                     catch
                     {
-                        // ignored, don't care about channel in unknown state
+                        // a faulted channel can't close gracefully, so it is aborted
+                        (channel as ICommunicationObject)?.Abort();
                     }
 
                     // Clearing the field makes the next attempt build a fresh channel instead of
@@ -92,7 +93,15 @@ namespace ZenveVia.Common.Tools.WCF
         {
             if (channel != null)
             {
-                (channel as ICommunicationObject)?.Close();
+                try
+                {
+                    (channel as ICommunicationObject)?.Close();
+                }
+                catch
+                {
+                    // a faulted channel can't close gracefully, so it is aborted
+                    (channel as ICommunicationObject)?.Abort();
+                }
                 (channel as IDisposable)?.Dispose();
 
                 channel = null;

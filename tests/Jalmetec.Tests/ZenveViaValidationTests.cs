@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using ZenveVia.Common.Tools.Extensions;
 using ZenveVia.Common.Tools.Wpf.ViewModels;
 using Xunit;
 
@@ -96,6 +98,12 @@ namespace Jalmetec.Tests
             viewModel.Email = "a@b.c";
 
             Assert.Equal(new[] { "Email", "Phone" }, changed);
+        }
+
+        [Fact]
+        public void AReadableTimeLeavesOutASecondsPartBelowOneSecond()
+        {
+            Assert.Equal("2 minutes", TimeSpan.FromSeconds(120.5).ToReadableTime());
         }
     }
 }

@@ -64,7 +64,7 @@ namespace ZenveVia.Common.Tools
 
                     // An existing key is opened for writing; otherwise it is created with all
                     // missing parent keys.
-                    var subKey = bKey.OpenSubKey(keyPath, permission) ?? bKey.CreateSubKey(keyPath, permission);
+                    using var subKey = bKey.OpenSubKey(keyPath, permission) ?? bKey.CreateSubKey(keyPath, permission);
                     if (subKey == null)
                     {
                         return Result.Failure("failed to read or create subkey");

@@ -137,9 +137,9 @@ namespace ZenveVia.Common.Tools
         private static string GetName(PRTL_OSVERSIONINFOEXW version)
         {
             // The major and minor version alone cannot tell workstation from server, so the
-            // product type is checked as well.
+            // product type is checked as well; Windows 11 still reports 10.0, from build 22000.
             if (version.dwMajorVersion == 10 && version.dwMinorVersion == 0 && version.wProductType == VER_NT_WORKSTATION)
-                return "Windows 10";
+                return version.dwBuildNumber >= 22000 ? "Windows 11" : "Windows 10";
 
             if (version.dwMajorVersion == 6 && version.dwMinorVersion == 3 && version.wProductType == VER_NT_WORKSTATION)
                 return "Windows 8.1";

@@ -156,7 +156,7 @@ namespace ZenveVia.Common.Tools
 
 			using (var policy = GetFirewallPolicy())
 			{
-				foreach (INetFwRule rule in GetAddedAplicationsByPath(policy.Instance, executablePath))
+				foreach (INetFwRule rule in GetAddedAplicationsByPath(policy.Instance, executablePath).ToList())
 				{
 					policy.Instance.Rules.Remove(rule.Name);
 				}

@@ -70,7 +70,7 @@ public static class ToHumanReadable
             segments.Add(AppendTimeFormat(minutes, "minute"));
         }
 
-        if (runningSeconds > 0)
+        if (runningSeconds >= 1)
         {
             segments.Add(AppendTimeFormat((int)runningSeconds, "second"));
         }

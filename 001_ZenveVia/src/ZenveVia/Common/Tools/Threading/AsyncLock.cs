@@ -25,9 +25,18 @@ namespace ZenveVia.Common.Tools.Threading
 
             // async waiting on semaphore
             // this make lock thread/task-safe
-            await _semaphore
-                    .WaitAsync(linkedToken)
-                    .ConfigureAwait(false); // prevent using target thread to wait
+            try
+            {
+                await _semaphore
+                        .WaitAsync(linkedToken)
+                        .ConfigureAwait(false); // prevent using target thread to wait
+            }
+            catch
+            {
+                // no Unlock is handed out, so the linked source is released here
+                extraDisposable?.Dispose();
+                throw;
+            }
 
             // The returned object releases the semaphore once, however many times it is disposed.
             return new Unlock(this, extraDisposable);
@@ -41,8 +50,17 @@ namespace ZenveVia.Common.Tools.Threading
 
             // waiting on semaphore
             // this make lock thread/task-safe
-            _semaphore
-                .Wait(linkedToken);
+            try
+            {
+                _semaphore
+                    .Wait(linkedToken);
+            }
+            catch
+            {
+                // no Unlock is handed out, so the linked source is released here
+                extraDisposable?.Dispose();
+                throw;
+            }
 
             return new Unlock(this, extraDisposable);
         }

@@ -45,7 +45,7 @@ namespace ZenveVia.Common.Tools.Wpf.ViewModels
                 var erroredBinder = (from kvp in ruleMap
                                      where kvp.Value.Any(binder => binder.HasError)
                                      select kvp)
-                                    .SelectMany(kvp => kvp.Value.Select(binder => binder.Error));
+                                    .SelectMany(kvp => kvp.Value.Where(binder => binder.HasError).Select(binder => binder.Error));
                 return string.Join("\n", erroredBinder);
             }
         }

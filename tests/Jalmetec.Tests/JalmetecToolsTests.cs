@@ -298,6 +298,39 @@ namespace Jalmetec.Tests
         }
 
         [Fact]
+        public void RemoteAppHandlerPassesEachScriptQueryValueAsOneArgument()
+        {
+            var folder = NewFolder();
+            var marker = Path.Combine(folder, "args");
+            var shell = Path.Combine(folder, "powershell.exe");
+            File.WriteAllText(shell, $"#!/bin/sh\nprintf '%s\\n' \"$@\" > \"{marker}~\" && mv \"{marker}~\" \"{marker}\"\n");
+            using (var chmod = System.Diagnostics.Process.Start("chmod", $"+x \"{shell}\""))
+            {
+                chmod.WaitForExit();
+            }
+
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + path);
+            try
+            {
+                var application = "http://127.0.0.1/apps/tool.ps1?name=a%20b&quote=say%20%22hi%22";
+                RemoteAppHandler.run_app("Script", new[] { new RemoteApplication { Title = "Script", Type = "file", Application = application } });
+                var deadline = DateTime.UtcNow.AddSeconds(10);
+                while (!File.Exists(marker) && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(100);
+                }
+
+                Assert.Equal(new[] { "-name", "a b", "-quote", "say \"hi\"" }, File.ReadAllLines(marker).Skip(4));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void ThrottlerDropsEarlyCallsWithoutRestartingTheClock()
         {
             var throttler = new Throttler(400);

@@ -6,6 +6,7 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web;
 using PeltaVio;
 using Jalmetec.Contracts.Models;
@@ -128,7 +129,7 @@ public static class RemoteAppHandler
                     var parms = ParseQueryArgs(fileUri.Query);
                     if (fileName.EndsWith(".ps1", StringComparison.OrdinalIgnoreCase))
                     {
-                        var psArgs = parms.Select(t => $" -{t.Key} {t.Value ?? "\"\""}").StringConcat();
+                        var psArgs = parms.Select(t => $" {QuoteArgument("-" + t.Key)} {QuoteArgument(t.Value ?? "")}").StringConcat();
                         using (Process cmdProc = Process.Start(new ProcessStartInfo
                                {
                                    FileName = "powershell.exe",
@@ -193,5 +194,14 @@ public static class RemoteAppHandler
                     : new KeyValuePair<string, string>(value, null);
             }
         }
+    }
+
+    /// <summary>
+    /// Quotes one argument as the Windows command line parser reads it back: quotes are escaped, and
+    /// backslashes before a quote or at the end are doubled.
+    /// </summary>
+    private static string QuoteArgument(string value)
+    {
+        return "\"" + Regex.Replace(Regex.Replace(value, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
     }
 }

@@ -12,11 +12,13 @@ using ICSharpCode.SharpZipLib.Zip;
 using Jalmetec.Contracts.Models;
 using Jalmetec.Tools;
 using Jalmetec.Tools.Services;
+using Jalmetec.Tools.Storage;
 using PeltaVio;
 using Serilog;
 using Serilog.Core;
 using Serilog.Events;
 using ZenveVia.Common.Tools;
+using ZenveVia.Common.Tools.Threading;
 using Xunit;
 
 namespace Jalmetec.Tests
@@ -235,6 +237,33 @@ namespace Jalmetec.Tests
 
             result.Value.Dispose();
             Assert.False(File.Exists(path));
+        }
+
+        public sealed record JalmetecToolsState : StateBase
+        {
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public async Task FileStorageReadsTheStateThatAFailedMoveLeftInTheTemporaryFile()
+        {
+            var target = Path.Combine(new PathUtils().GetDataFolderPath(), nameof(JalmetecToolsState) + ".json");
+            // A folder in the state file's place: the write deletes no file, and its move fails.
+            Directory.CreateDirectory(target);
+            try
+            {
+                using (var storage = new FileStorage<JalmetecToolsState>(null, new PathUtils(), new FilesService(), await new AsyncLock().LockAsync(), Log.Logger))
+                {
+                    Assert.True((await storage.WriteAsync(new JalmetecToolsState { Name = "kept" })).IsFailure);
+
+                    Assert.Equal("kept", (await storage.ReadAsync()).Name);
+                }
+            }
+            finally
+            {
+                Directory.Delete(target);
+                File.Delete(target + "~");
+            }
         }
 
         [Fact]

@@ -72,7 +72,10 @@ namespace Jalmetec.Tools.Storage
 
         public async Task<T> ReadAsync()
         {
-            var fileExistsResult = _filesService.FileExists(_filePath)
+            // Without the state file, the temporary one is read: a write that failed after deleting
+            // the old file left the new state only there.
+            var filePath = _filesService.FileExists(_filePath) is { IsSuccess: true, Value: false } ? _fileNewPath : _filePath;
+            var fileExistsResult = _filesService.FileExists(filePath)
                                                 .MapError($"{_typeName} storage check failed")
                                                 .OnFailureLog(_logger, LogEventLevel.Error);
 
@@ -96,7 +99,7 @@ namespace Jalmetec.Tools.Storage
                 return returnNewEmpty;
             }
 
-            var readResult = (await _filesService.ReadAllTextAsync(_filePath))
+            var readResult = (await _filesService.ReadAllTextAsync(filePath))
                              .MapError($"Failed to read {_typeName} storage")
                              .OnFailureLog(_logger, LogEventLevel.Error);
 

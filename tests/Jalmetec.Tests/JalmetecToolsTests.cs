@@ -287,6 +287,31 @@ namespace Jalmetec.Tests
         }
 
         [Fact]
+        public void BrandingServiceRecreatesTheShortcutWhenTheIconIsMissing()
+        {
+            var desktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            var made = !Directory.Exists(desktop);
+            var shortcut = Path.Combine(Directory.CreateDirectory(desktop).FullName, "JalmetecToolsShop.lnk");
+            File.Delete(Path.Combine(PathUtils.ToProgramDataPath("Images"), "logo.ico"));
+            File.WriteAllText(shortcut, "old");
+            try
+            {
+                new BrandingService("JalmetecToolsShop").UpdateShortcut("/opt/app-1.0.0");
+
+                Assert.True(File.Exists(shortcut));
+                Assert.Contains("WorkingDirectory=/opt/app-1.0.0", File.ReadAllText(shortcut));
+            }
+            finally
+            {
+                File.Delete(shortcut);
+                if (made)
+                {
+                    Directory.Delete(desktop);
+                }
+            }
+        }
+
+        [Fact]
         public void RemoteAppHandlerStartsAFileItemAndRefusesAnUnknownKind()
         {
             var marker = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

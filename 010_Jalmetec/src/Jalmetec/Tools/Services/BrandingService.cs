@@ -50,7 +50,7 @@ namespace Jalmetec.Tools.Services
                 if (!File.Exists(orderIconPath))
                 {
                     Log.Error("Icon path not found for shortcut, moving on");
-                    return;
+                    orderIconPath = targetApp;
                 }
 
                 if (new WshShell().CreateShortcut(shortcutPath) is not IWshRuntimeLibrary.IWshShortcut cut)

@@ -24,7 +24,6 @@ namespace PeltaVio
         {
             try
             {
-                error_message = "";
                 wpm_status wpmStatus = new wpm_status();
                 DebugHandler.Write("Checking Windows Update info...", DebugType.Info);
                 wpmStatus.windows_update = is_update_enabled();
@@ -36,6 +35,7 @@ namespace PeltaVio
                 }
                 if (error_message != "")
                     wpmStatus.wu_error = error_message;
+                error_message = "";
                 wpmStatus.uuid = uuid;
                 return wpmStatus;
             }

@@ -19,7 +19,18 @@ namespace Jalmetec.Tools
             // A token that can never cancel would add nothing, so the disposal source is used
             // directly and no linked source is created or later disposed.
             var linkedTokenSource = needsLinkedToken ? CancellationTokenSource.CreateLinkedTokenSource(_disposal.Token, cancellationToken) : _disposal;
-            await _semaphore.WaitAsync(linkedTokenSource.Token).ConfigureAwait(false);
+            try
+            {
+                await _semaphore.WaitAsync(linkedTokenSource.Token).ConfigureAwait(false);
+            }
+            catch when (needsLinkedToken)
+            {
+                // A wait that ends in an exception hands back no releaser, so the linked source is
+                // disposed here.
+                linkedTokenSource.Dispose();
+                throw;
+            }
+
             // The linked source is handed to the releaser so it is disposed with the lock; the
             // shared disposal source is passed as null so it is never disposed here.
             return new Unlock(this, needsLinkedToken ? linkedTokenSource : null);

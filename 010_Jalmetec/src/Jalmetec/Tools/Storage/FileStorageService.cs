@@ -6,7 +6,7 @@ namespace Jalmetec.Tools.Storage;
 
 public interface IFileStorageService<TStorage, TState>
     where TStorage : IFileStorage<TState>
-    where TState : StateBase
+    where TState : StateBase, new()
 {
     Task<TStorage> OpenAsync();
 
@@ -15,7 +15,7 @@ public interface IFileStorageService<TStorage, TState>
 
 public class FileStorageService<TStorage, TState> : IFileStorageService<TStorage, TState>
     where TStorage : IFileStorage<TState>
-    where TState : StateBase
+    where TState : StateBase, new()
 {
     private readonly IAsyncLock _asyncLock;
     private readonly Func<IDisposable, TStorage> _storageFactory;

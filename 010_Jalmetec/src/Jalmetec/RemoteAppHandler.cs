@@ -154,7 +154,7 @@ public static class RemoteAppHandler
                     var email = (string)obj["email"];
                     var subject = (string)obj["subject"];
 
-                    Process.Start($"mailto:{email}?subject={subject}");
+                    Process.Start($"mailto:{email}?subject={Uri.EscapeDataString(subject ?? "")}");
                     break;
 
                 case "cmd":

@@ -151,7 +151,7 @@ namespace PeltaVio
                 num2 = automaticUpdatesClass.Settings.ScheduledInstallationTime;
                 if (OperatingSystem.check() == OperatingSystem.Windows.Ten)
                 {
-                    RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
+                    using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
                     if (registryKey != null)
                     {
                         DebugHandler.Write("Active hours schedule", DebugType.Info);
@@ -353,7 +353,7 @@ namespace PeltaVio
                 DebugType.Info);
             try
             {
-                RegistryKey registryKey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
+                using RegistryKey registryKey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
                 if (registryKey == null)
                     return;
                 DebugHandler.Write("Old Schedule...", DebugType.Info);

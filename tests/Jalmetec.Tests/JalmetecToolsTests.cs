@@ -367,8 +367,11 @@ namespace Jalmetec.Tests
             Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + path);
             try
             {
-                var application = "http://127.0.0.1/apps/tool.ps1?name=a%20b&quote=say%20%22hi%22";
-                RemoteAppHandler.run_app("Script", new[] { new RemoteApplication { Title = "Script", Type = "file", Application = application } });
+                // In a domain of its own: under Mono, System.Web's query parsing swaps the domain's
+                // configuration system, and the WCF clients of other tests read the test's config.
+                var domain = AppDomain.CreateDomain("RemoteAppHandler", null, AppDomain.CurrentDomain.SetupInformation);
+                domain.DoCallBack(RunScriptApplication);
+                AppDomain.Unload(domain);
                 var deadline = DateTime.UtcNow.AddSeconds(10);
                 while (!File.Exists(marker) && DateTime.UtcNow < deadline)
                 {
@@ -382,6 +385,12 @@ namespace Jalmetec.Tests
                 Environment.SetEnvironmentVariable("PATH", path);
                 Directory.Delete(folder, true);
             }
+        }
+
+        private static void RunScriptApplication()
+        {
+            var application = "http://127.0.0.1/apps/tool.ps1?name=a%20b&quote=say%20%22hi%22";
+            RemoteAppHandler.run_app("Script", new[] { new RemoteApplication { Title = "Script", Type = "file", Application = application } });
         }
 
         [Fact]

@@ -12,11 +12,13 @@ using ICSharpCode.SharpZipLib.Zip;
 using Jalmetec.Contracts.Models;
 using Jalmetec.Tools;
 using Jalmetec.Tools.Services;
+using Jalmetec.Tools.Storage;
 using PeltaVio;
 using Serilog;
 using Serilog.Core;
 using Serilog.Events;
 using ZenveVia.Common.Tools;
+using ZenveVia.Common.Tools.Threading;
 using Xunit;
 
 namespace Jalmetec.Tests
@@ -237,6 +239,33 @@ namespace Jalmetec.Tests
             Assert.False(File.Exists(path));
         }
 
+        public sealed record JalmetecToolsState : StateBase
+        {
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public async Task FileStorageReadsTheStateThatAFailedMoveLeftInTheTemporaryFile()
+        {
+            var target = Path.Combine(new PathUtils().GetDataFolderPath(), nameof(JalmetecToolsState) + ".json");
+            // A folder in the state file's place: the write deletes no file, and its move fails.
+            Directory.CreateDirectory(target);
+            try
+            {
+                using (var storage = new FileStorage<JalmetecToolsState>(null, new PathUtils(), new FilesService(), await new AsyncLock().LockAsync(), Log.Logger))
+                {
+                    Assert.True((await storage.WriteAsync(new JalmetecToolsState { Name = "kept" })).IsFailure);
+
+                    Assert.Equal("kept", (await storage.ReadAsync()).Name);
+                }
+            }
+            finally
+            {
+                Directory.Delete(target);
+                File.Delete(target + "~");
+            }
+        }
+
         [Fact]
         public void BrandingServiceDownloadsTheIconAndTheLogo()
         {
@@ -254,6 +283,31 @@ namespace Jalmetec.Tests
             {
                 File.Delete(Path.Combine(images, "logo.ico"));
                 File.Delete(Path.Combine(images, "logo.png"));
+            }
+        }
+
+        [Fact]
+        public void BrandingServiceRecreatesTheShortcutWhenTheIconIsMissing()
+        {
+            var desktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            var made = !Directory.Exists(desktop);
+            var shortcut = Path.Combine(Directory.CreateDirectory(desktop).FullName, "JalmetecToolsShop.lnk");
+            File.Delete(Path.Combine(PathUtils.ToProgramDataPath("Images"), "logo.ico"));
+            File.WriteAllText(shortcut, "old");
+            try
+            {
+                new BrandingService("JalmetecToolsShop").UpdateShortcut("/opt/app-1.0.0");
+
+                Assert.True(File.Exists(shortcut));
+                Assert.Contains("WorkingDirectory=/opt/app-1.0.0", File.ReadAllText(shortcut));
+            }
+            finally
+            {
+                File.Delete(shortcut);
+                if (made)
+                {
+                    Directory.Delete(desktop);
+                }
             }
         }
 
@@ -295,6 +349,48 @@ namespace Jalmetec.Tests
                 File.Delete(script);
                 File.Delete(marker);
             }
+        }
+
+        [Fact]
+        public void RemoteAppHandlerPassesEachScriptQueryValueAsOneArgument()
+        {
+            var folder = NewFolder();
+            var marker = Path.Combine(folder, "args");
+            var shell = Path.Combine(folder, "powershell.exe");
+            File.WriteAllText(shell, $"#!/bin/sh\nprintf '%s\\n' \"$@\" > \"{marker}~\" && mv \"{marker}~\" \"{marker}\"\n");
+            using (var chmod = System.Diagnostics.Process.Start("chmod", $"+x \"{shell}\""))
+            {
+                chmod.WaitForExit();
+            }
+
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + path);
+            try
+            {
+                // In a domain of its own: under Mono, System.Web's query parsing swaps the domain's
+                // configuration system, and the WCF clients of other tests read the test's config.
+                var domain = AppDomain.CreateDomain("RemoteAppHandler", null, AppDomain.CurrentDomain.SetupInformation);
+                domain.DoCallBack(RunScriptApplication);
+                AppDomain.Unload(domain);
+                var deadline = DateTime.UtcNow.AddSeconds(10);
+                while (!File.Exists(marker) && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(100);
+                }
+
+                Assert.Equal(new[] { "-name", "a b", "-quote", "say \"hi\"" }, File.ReadAllLines(marker).Skip(4));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private static void RunScriptApplication()
+        {
+            var application = "http://127.0.0.1/apps/tool.ps1?name=a%20b&quote=say%20%22hi%22";
+            RemoteAppHandler.run_app("Script", new[] { new RemoteApplication { Title = "Script", Type = "file", Application = application } });
         }
 
         [Fact]

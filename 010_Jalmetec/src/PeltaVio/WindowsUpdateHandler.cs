@@ -24,7 +24,6 @@ namespace PeltaVio
         {
             try
             {
-                error_message = "";
                 wpm_status wpmStatus = new wpm_status();
                 DebugHandler.Write("Checking Windows Update info...", DebugType.Info);
                 wpmStatus.windows_update = is_update_enabled();
@@ -36,6 +35,7 @@ namespace PeltaVio
                 }
                 if (error_message != "")
                     wpmStatus.wu_error = error_message;
+                error_message = "";
                 wpmStatus.uuid = uuid;
                 return wpmStatus;
             }
@@ -151,7 +151,7 @@ namespace PeltaVio
                 num2 = automaticUpdatesClass.Settings.ScheduledInstallationTime;
                 if (OperatingSystem.check() == OperatingSystem.Windows.Ten)
                 {
-                    RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
+                    using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
                     if (registryKey != null)
                     {
                         DebugHandler.Write("Active hours schedule", DebugType.Info);
@@ -353,7 +353,7 @@ namespace PeltaVio
                 DebugType.Info);
             try
             {
-                RegistryKey registryKey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
+                using RegistryKey registryKey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
                 if (registryKey == null)
                     return;
                 DebugHandler.Write("Old Schedule...", DebugType.Info);

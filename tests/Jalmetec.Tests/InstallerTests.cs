@@ -125,7 +125,8 @@ namespace Jalmetec.Tests
 
                 TriggersUtils.SaveTriggers(new InstallationConfig { Triggers = new List<string> { "app_crash" } });
 
-                Assert.Equal(("True", "False"), (RegistryHandler.read_key("app_crash_trigger"), RegistryHandler.read_key("bsod_trigger")));
+                // Read through a fresh key: read_key keeps its key open, which a later delete of the key leaves stale.
+                Assert.Equal(("True", "False"), ((string)RegistryHandler.RegKey.GetValue("app_crash_trigger"), (string)RegistryHandler.RegKey.GetValue("bsod_trigger")));
             }
             finally
             {

@@ -298,7 +298,9 @@ namespace Jalmetec.Tests
             using (Tray.AsTheTrayApp())
             {
                 host.Open();
-                SynchronizationContext.SetSynchronizationContext(null);
+                // The tray's UI thread as this test thread: Mono's WindowsFormsSynchronizationContext
+                // posts to the thread that first used the class, which may be another test's.
+                SynchronizationContext.SetSynchronizationContext(new ControlContext());
                 var tray = new SystemTray(new Shop { Name = "Old Shop" }, "Ann Example", "Old text", false);
                 var session = new MonitoringReliableSession(tray, new Shop(), new PowerShellScriptRunner());
                 try
@@ -315,6 +317,15 @@ namespace Jalmetec.Tests
                     SynchronizationContext.SetSynchronizationContext(context);
                 }
             }
+        }
+
+        private sealed class ControlContext : SynchronizationContext
+        {
+            private readonly Control _control = new Control();
+
+            public ControlContext() => _control.CreateControl();
+
+            public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
         }
     }
 

@@ -49,6 +49,7 @@ namespace Jalmetec.App.Views
 				_viewModel.PropertyChanged -= _viewModel_PropertyChanged;
 				_viewModel.ChatArchived -= _viewModel_ChatArchived;
 				_viewModel.TechUnavailable -= _viewModel_TechUnavailable;
+				_viewModel.Messages.CollectionChanged -= Messages_CollectionChanged;
 				_viewModel.HandleChatWindowDisconnecting();
 				DataContext = null;
 			}

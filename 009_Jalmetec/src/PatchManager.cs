@@ -162,6 +162,9 @@ namespace Jalmetec {
             return app != null && Regex.IsMatch(app, @"^[A-Za-z0-9_][A-Za-z0-9._\-]*$");
         }
 
+        // A package counts as installed when a line of the local list starts with its name and a space.
+        private static bool is_local_app(string app) => Regex.IsMatch(local_app_list, "^" + Regex.Escape(app) + " ", RegexOptions.Multiline);
+
         //upgrades all apps in $list
         public static void upgrade_apps(string[] list) {
             try {
@@ -183,7 +186,7 @@ namespace Jalmetec {
 
                     DebugHandler.write_debug("Checking for install");
 
-                    if ( !Regex.IsMatch(local_app_list, "^" + Regex.Escape(app) + " ", RegexOptions.Multiline) ) {
+                    if ( !is_local_app(app) ) {
 
                         DebugHandler.write_debug("app not found, adding to local list");
 
@@ -450,7 +453,7 @@ namespace Jalmetec {
                     }
 
                     string valid;
-                    var is_upgrade = Regex.IsMatch(local_app_list, "^" + Regex.Escape(app) + " ", RegexOptions.Multiline);
+                    var is_upgrade = is_local_app(app);
                     if ( is_upgrade ) {
                         DebugHandler.write_debug("Upgrading...");
                         valid = "upgrade " + app + " -y";

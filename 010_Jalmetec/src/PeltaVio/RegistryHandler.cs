@@ -8,7 +8,6 @@ using Serilog;
 
 public static class RegistryHandler
 {
-    private static RegistryKey? regKey;
     private static RegistryKey? regKeyReadOnly;
 
     public static RegistryKey RegKey => Registry.LocalMachine.CreateSubKey(ProductKey);

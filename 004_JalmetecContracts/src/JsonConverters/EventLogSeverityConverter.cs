@@ -6,12 +6,12 @@ using Serilog;
 namespace Jalmetec.Contracts.JsonConverters {
   public class EventLogSeverityConverter : JsonConverter {
     public override void WriteJson( JsonWriter writer, object value, JsonSerializer serializer ) {
-      var state = (EventLogSeverity)value;
-      if( state == EventLogSeverity.Undefined ) {
+      var severity = (EventLogSeverity)value;
+      if( severity == EventLogSeverity.Undefined ) {
         writer.WriteValue( "%");
         return;
       }
-      writer.WriteValue( state.ToString() );
+      writer.WriteValue( severity.ToString() );
     }
 
     public override object ReadJson( JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer ) {
@@ -22,8 +22,8 @@ namespace Jalmetec.Contracts.JsonConverters {
       if( value == "%")
         return EventLogSeverity.Undefined;
 
-      if( Enum.TryParse<EventLogSeverity>( value, out EventLogSeverity state ) )
-        return state;
+      if( Enum.TryParse<EventLogSeverity>( value, out EventLogSeverity severity ) )
+        return severity;
 
       Log.Warning( "Unknown enum value in EventLogSeverity: {value}", value );
       return EventLogSeverity.Undefined;

@@ -45,11 +45,11 @@ namespace Jalmetec.Contracts.JsonConverters {
           if( timeString.IsNullOrWhiteSpace() )
             return null;
 
-          var m = TimeRegex.Match( timeString );
-          if( m.Success ) {
-            int hs = m.Groups[1].Value.ToInt32() ?? 0;
-            int ms = m.Groups[2].Value.ToInt32() ?? 0;
-            int totalMinutes = ( hs * 60 + ms ) % 1440;
+          var match = TimeRegex.Match( timeString );
+          if( match.Success ) {
+            int hours = match.Groups[1].Value.ToInt32() ?? 0;
+            int minutes = match.Groups[2].Value.ToInt32() ?? 0;
+            int totalMinutes = ( hours * 60 + minutes ) % 1440;
             return TimeSpan.FromMinutes( totalMinutes );
           }
 

@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
 using Destructurama.Attributed;
-using Jalmetec.Contracts.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using ZenveVia.Common.Tools;

@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using Jalmetec.Contracts.Models.Attributes;
-using Jalmetec.Contracts.Models.Snmp;
 using Newtonsoft.Json;
 
 namespace Jalmetec.Contracts.Models.Snmp {

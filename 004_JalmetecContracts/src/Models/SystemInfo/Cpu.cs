@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Jalmetec.Contracts.Models.SystemInfo;
 
 namespace Jalmetec.Contracts.Models.SystemInfo
 {

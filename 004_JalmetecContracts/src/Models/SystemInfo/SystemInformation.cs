@@ -1,6 +1,5 @@
 using System;
 using System.Numerics;
-using Jalmetec.Contracts.Models.SystemInfo;
 using System.Runtime.Serialization;
 
 namespace Jalmetec.Contracts.Models.SystemInfo

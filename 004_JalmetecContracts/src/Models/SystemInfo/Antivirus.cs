@@ -10,7 +10,7 @@ namespace Jalmetec.Contracts.Models.SystemInfo
 		[DataMember(Name = "name")]
 		public string Name { get; set; }
 		/// <summary>
-		/// MachineId and InstanceId are never set by any constructor shown.
+		/// MachineId and InstanceId are never set by a constructor.
 		/// </summary>
 		[DataMember(Name = "machine_id")]
 		public string MachineId { get; set; }

@@ -28,8 +28,7 @@ namespace Jalmetec.Contracts.Models.SystemInfo
 
 		private static string FormatDateTime(DateTime? dateTime)
 		{
-			// DateTimeFormats.Iso8601 is defined elsewhere; a null input yields "" rather than
-			// null.
+			// A null input yields "" rather than null.
 			return dateTime?.ToString(DateTimeFormats.Iso8601) ?? "";
 		}
 	}

@@ -36,7 +36,7 @@ namespace System
         /// </summary>
         public static int ToIntOrDefault(this string str)
         {
-            return int.TryParse(str, out var num) ? num : 0;
+            return int.TryParse(str, out var value) ? value : 0;
         }
 
         public static int? ToInt32(this string str)
@@ -79,14 +79,14 @@ namespace System
                 return str;
             if (start > str.Length)
                 start = str.Length;
-            var num = start + count;
-            if (num > str.Length)
-                num = str.Length;
+            var end = start + count;
+            if (end > str.Length)
+                end = str.Length;
             var stringBuilder = new StringBuilder(str.Length);
             var index = 0;
             for (; index < start; ++index)
                 stringBuilder.Append(str[index]);
-            for (; index < num; ++index)
+            for (; index < end; ++index)
                 stringBuilder.Append(c);
             for (; index < str.Length; ++index)
                 stringBuilder.Append(str[index]);
@@ -101,28 +101,28 @@ namespace System
             if (strA == null || strB == null)
                 return 0;
 
-            var first = 0;
+            var low = 0;
             // Binary search on the prefix length, where each probe compares a range in a single
             // string.Compare call.
-            var second = Math.Min(strA.Length, strB.Length);
-            while (first < second)
+            var high = Math.Min(strA.Length, strB.Length);
+            while (low < high)
             {
                 // The whole remaining range matches, so every character up to the shorter length
                 // is common.
-                if (string.Compare(strA, first, strB, first, second - first, stringComparison) == 0)
-                    return second;
-                var num = (first + second) / 2;
-                // The range has shrunk to a single character that is known to differ, so first is
+                if (string.Compare(strA, low, strB, low, high - low, stringComparison) == 0)
+                    return high;
+                var middle = (low + high) / 2;
+                // The range has shrunk to a single character that is known to differ, so low is
                 // the answer.
-                if (num == first)
-                    return first;
-                if (string.Compare(strA, first, strB, first, num - first, stringComparison) == 0)
-                    first = num;
+                if (middle == low)
+                    return low;
+                if (string.Compare(strA, low, strB, low, middle - low, stringComparison) == 0)
+                    low = middle;
                 else
-                    second = num;
+                    high = middle;
             }
 
-            return first;
+            return low;
         }
     }
 }

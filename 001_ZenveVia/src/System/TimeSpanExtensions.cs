@@ -53,37 +53,37 @@ public static class TimeSpanExtensions
     /// </summary>
     public static string ToHumanReadableString(this TimeSpan span)
     {
-        var list = new List<string>();
+        var parts = new List<string>();
         if (span.Days > 0)
         {
-            var str = span.Days == 1 ? "" : "s";
-            list.Add($"{span.Days} day{str}");
+            var plurality = span.Days == 1 ? "" : "s";
+            parts.Add($"{span.Days} day{plurality}");
         }
 
         if (span.Hours > 0)
         {
-            var str = span.Hours == 1 ? "" : "s";
-            list.Add($"{span.Hours} hour{str}");
+            var plurality = span.Hours == 1 ? "" : "s";
+            parts.Add($"{span.Hours} hour{plurality}");
         }
 
         if (span.Minutes > 0)
         {
-            var str = span.Minutes == 1 ? "" : "s";
-            list.Add($"{span.Minutes} minute{str}");
+            var plurality = span.Minutes == 1 ? "" : "s";
+            parts.Add($"{span.Minutes} minute{plurality}");
         }
 
         if (span.Seconds > 0)
         {
-            var str = span.Seconds == 1 ? "" : "s";
-            list.Add($"{span.Seconds} second{str}");
+            var plurality = span.Seconds == 1 ? "" : "s";
+            parts.Add($"{span.Seconds} second{plurality}");
         }
 
         if (span.Milliseconds > 0)
         {
-            var str = span.Milliseconds == 1 ? "" : "s";
-            list.Add($"{span.Milliseconds} millisecond{str}");
+            var plurality = span.Milliseconds == 1 ? "" : "s";
+            parts.Add($"{span.Milliseconds} millisecond{plurality}");
         }
 
-        return string.Join(" ", list);
+        return string.Join(" ", parts);
     }
 }

@@ -61,7 +61,7 @@ namespace ZenveVia.Common.Tools
 
                 for (int i = 0; i < sessionCount; i++)
                 {
-                    StructsAndConstants.WTS_SESSION_INFO strSessionInfo =
+                    StructsAndConstants.WTS_SESSION_INFO sessionInfo =
                         (StructsAndConstants.WTS_SESSION_INFO)Marshal
                             .PtrToStructure(item, typeof(StructsAndConstants.WTS_SESSION_INFO));
 
@@ -71,26 +71,26 @@ namespace ZenveVia.Common.Tools
 
                     // Disconnected, idle, listening and other states are dropped; only sessions
                     // with a live connection are reported.
-                    if (strSessionInfo.State != StructsAndConstants.WTS_CONNECTSTATE_CLASS.WTSActive &&
-                        strSessionInfo.State != StructsAndConstants.WTS_CONNECTSTATE_CLASS.WTSConnected)
+                    if (sessionInfo.State != StructsAndConstants.WTS_CONNECTSTATE_CLASS.WTSActive &&
+                        sessionInfo.State != StructsAndConstants.WTS_CONNECTSTATE_CLASS.WTSConnected)
                         continue;
 
                     // skip active console, if already has been appended
-                    if (strSessionInfo.SessionID == activeSessionId)
+                    if (sessionInfo.SessionID == activeSessionId)
                         continue;
 
                     // session id overflow
-                    if (strSessionInfo.SessionID == uint.MaxValue)
+                    if (sessionInfo.SessionID == uint.MaxValue)
                         continue;
 
                     // This costs one more session query per listed session, and a session without
                     // a user yields the system account name.
-                    var username = GetUsernameFromSessionId(strSessionInfo.SessionID);
+                    var username = GetUsernameFromSessionId(sessionInfo.SessionID);
 
                     sessions.Add(new WindowsSession()
                     {
-                        Id = strSessionInfo.SessionID,
-                        Name = strSessionInfo.pWinStationName,
+                        Id = sessionInfo.SessionID,
+                        Name = sessionInfo.pWinStationName,
                         Type = WindowsSessionType.RDP,
                         UserName = username,
                     });
@@ -237,11 +237,11 @@ namespace ZenveVia.Common.Tools
             if (securityIdentifier == null)
                 return null;
 
-            var notAccount = securityIdentifier.Translate(typeof(NTAccount));
-            if (notAccount == null)
+            var account = securityIdentifier.Translate(typeof(NTAccount));
+            if (account == null)
                 return null;
 
-            var name = notAccount.ToString();
+            var name = account.ToString();
             if (name == null)
                 return null;
 

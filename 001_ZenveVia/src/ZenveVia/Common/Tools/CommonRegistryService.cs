@@ -58,13 +58,13 @@ namespace ZenveVia.Common.Tools
                     return Result.Failure("value can't be null");
                 }
 
-                using (RegistryKey bKey = RegistryKey.OpenBaseKey(registryHive, registryView))
+                using (RegistryKey baseKey = RegistryKey.OpenBaseKey(registryHive, registryView))
                 {
                     var permission = RegistryKeyPermissionCheck.ReadWriteSubTree;
 
                     // An existing key is opened for writing; otherwise it is created with all
                     // missing parent keys.
-                    using var subKey = bKey.OpenSubKey(keyPath, permission) ?? bKey.CreateSubKey(keyPath, permission);
+                    using var subKey = baseKey.OpenSubKey(keyPath, permission) ?? baseKey.CreateSubKey(keyPath, permission);
                     if (subKey == null)
                     {
                         return Result.Failure("failed to read or create subkey");
@@ -82,9 +82,9 @@ namespace ZenveVia.Common.Tools
         {
             return ResultExt.Try<T>(()=>
             {
-                using (RegistryKey bKey = RegistryKey.OpenBaseKey(registryHive, registryView))
+                using (RegistryKey baseKey = RegistryKey.OpenBaseKey(registryHive, registryView))
                 {
-                    using (RegistryKey subKey = bKey.OpenSubKey(keyPath))
+                    using (RegistryKey subKey = baseKey.OpenSubKey(keyPath))
                     {
                         // With allowMissing set, a missing key falls through, and subKey?. turns
                         // the lookup into a null value.

@@ -87,7 +87,7 @@ namespace ZenveVia.Common.Tools
         /// </summary>
         private void WaitDebugger()
         {
-            var sw = Stopwatch.StartNew();
+            var stopwatch = Stopwatch.StartNew();
             
             // The do-while makes at least one check even when the timeout is zero.
             do
@@ -101,7 +101,7 @@ namespace ZenveVia.Common.Tools
 
                 Thread.Sleep(100);
             }
-            while (sw.Elapsed < _attachTimeout);
+            while (stopwatch.Elapsed < _attachTimeout);
         }
     }
 }

@@ -18,13 +18,13 @@ namespace ZenveVia.Common.Tools
         public static string Serialize<T>(Enum value) where T : struct
         {
             // T must be the enum type of value; otherwise Enum.GetName throws ArgumentException.
-            Type se = typeof(T);
-            var name = Enum.GetName(se, value);
+            Type enumType = typeof(T);
+            var name = Enum.GetName(enumType, value);
             // Values with no named member serialize as "0", whatever their numeric value.
             if (String.IsNullOrWhiteSpace(name))
                 return default(int).ToString();
 
-            FieldInfo field = se.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            FieldInfo field = enumType.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             if (field == null)
                 return name;
 
@@ -45,11 +45,11 @@ namespace ZenveVia.Common.Tools
                 if (value == Serialize<T>((Enum)val))
                     return (T)val;
 
-            T results;
+            T parsed;
             // Enum.TryParse also accepts numeric text, so "5" yields 5 even when no member has
             // that value.
-            if (Enum.TryParse<T>(value, out results))
-                return results;
+            if (Enum.TryParse<T>(value, out parsed))
+                return parsed;
 
             // Null, empty or unknown text gives default(T), which is value 0 even if no member is
             // 0.

@@ -66,10 +66,10 @@ public static class HashUtilities
     /// </summary>
     public static Result VerifyHash(byte[] input, string hashHex)
     {
-        var hex = ParseHex(hashHex);
-        if (hex != null)
+        var expectedHash = ParseHex(hashHex);
+        if (expectedHash != null)
         {
-            return VerifyHash(input, hex);
+            return VerifyHash(input, expectedHash);
         }
 
         return Result.Failure($"Failed to parse hex input string to hex values.");
@@ -108,7 +108,7 @@ public static class HashUtilities
 
         // Result.Try turns an exception during hashing into a failure instead of letting it
         // escape.
-        var r = Result.Try(() =>
+        var hashCheck = Result.Try(() =>
         {
             var calculatedHash = ComputeHash(input, hasher.Value);
 
@@ -120,13 +120,13 @@ public static class HashUtilities
             return Result.Success();
         });
 
-        if (r.IsFailure)
+        if (hashCheck.IsFailure)
         {
-            return r;
+            return hashCheck;
         }
 
         // Unwraps the inner result, so a mismatch is returned as a failure and success as Ok.
-        return r.Value;
+        return hashCheck.Value;
     }
 
     public static byte[]? ParseHex(string hex)
@@ -150,20 +150,20 @@ public static class HashUtilities
             return false;
         }
 
-        var arr = new byte[hex.Length / 2];
-        for (var i = 0; i < arr.Length; i++)
+        var parsed = new byte[hex.Length / 2];
+        for (var i = 0; i < parsed.Length; i++)
         {
             // Parsing stops at the first bad digit and bytes stays null.
-            if (!TryParseHexDigit(hex[2 * i], out var v0) || !TryParseHexDigit(hex[2 * i + 1], out var v1))
+            if (!TryParseHexDigit(hex[2 * i], out var high) || !TryParseHexDigit(hex[2 * i + 1], out var low))
             {
                 return false;
             }
 
             // The high digit comes first: "a5" gives 10<<4 | 5 = 165.
-            arr[i] = (byte)((v0 << 4) | v1);
+            parsed[i] = (byte)((high << 4) | low);
         }
 
-        bytes = arr;
+        bytes = parsed;
         return true;
     }
 

@@ -184,10 +184,10 @@ namespace ZenveVia.Common.Tools
 
 			for (int i = 0; i < workingBytes.Length; i++)
 			{
-				if (TryParseHexDigit(hex[i * 2], out byte byte1) && TryParseHexDigit(hex[(i * 2) + 1], out byte byte2))
+				if (TryParseHexDigit(hex[i * 2], out byte high) && TryParseHexDigit(hex[(i * 2) + 1], out byte low))
 				{
 					// The high nibble comes first: "1f" gives (1 << 4) | 15 = 0x1F = 31.
-					workingBytes[i] = (byte)((byte1 << 4) | byte2);
+					workingBytes[i] = (byte)((high << 4) | low);
 				}
 				else
 				{

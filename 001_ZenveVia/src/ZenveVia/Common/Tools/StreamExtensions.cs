@@ -19,7 +19,7 @@ namespace ZenveVia.Common.Tools
             // this call.
             using (var reader = new StreamReader(stream, encoding))
             {
-                var res = new List<string>();
+                var lines = new List<string>();
                 while (true)
                 {
                     var line = reader.ReadLine();
@@ -29,10 +29,10 @@ namespace ZenveVia.Common.Tools
                     if (line == null)
                         break;
 
-                    res.Add(line);
+                    lines.Add(line);
                 }
 
-                return res;
+                return lines;
             }
         }
 
@@ -49,13 +49,13 @@ namespace ZenveVia.Common.Tools
             byte[] bytes = new byte[contentLength];
             while (contentLength > 0)
             {
-                int r = stream.Read(bytes, index, contentLength);
+                int bytesRead = stream.Read(bytes, index, contentLength);
                 // Read may return fewer bytes than asked; zero before the expected length was
                 // reached means the stream ended early.
-                if (r == 0)
+                if (bytesRead == 0)
                     throw new EndOfStreamException();
-                index += r;
-                contentLength -= r;
+                index += bytesRead;
+                contentLength -= bytesRead;
             }
             return bytes;
         }
@@ -71,13 +71,13 @@ namespace ZenveVia.Common.Tools
             var bytes = new byte[contentLength];
             while (contentLength > 0)
             {
-                int r = await stream.ReadAsync(bytes, index, contentLength);
+                int bytesRead = await stream.ReadAsync(bytes, index, contentLength);
 
-                if (r == 0)
+                if (bytesRead == 0)
                     throw new EndOfStreamException();
 
-                index += r;
-                contentLength -= r;
+                index += bytesRead;
+                contentLength -= bytesRead;
             }
 
             return bytes;

@@ -189,8 +189,8 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
                 }
 
                 using var stream = streamResult.Value;
-                using var sr = new StreamReader(stream);
-                using var reader = new JsonTextReader(sr);
+                using var streamReader = new StreamReader(stream);
+                using var reader = new JsonTextReader(streamReader);
 
                 var serializer = new JsonSerializer();
 

@@ -42,11 +42,11 @@ namespace ZenveVia.Common.Tools.Wpf.ViewModels
         {
             get
             {
-                var erroredBinder = (from kvp in ruleMap
+                var errors = (from kvp in ruleMap
                                      where kvp.Value.Any(binder => binder.HasError)
                                      select kvp)
                                     .SelectMany(kvp => kvp.Value.Where(binder => binder.HasError).Select(binder => binder.Error));
-                return string.Join("\n", erroredBinder);
+                return string.Join("\n", errors);
             }
         }
 
@@ -62,12 +62,12 @@ namespace ZenveVia.Common.Tools.Wpf.ViewModels
             {
                 // Reading this property re-runs every rule whose trigger state allows it, so it
                 // changes each binder's cached error.
-                foreach (var boundObject in ruleMap.Values)
+                foreach (var binders in ruleMap.Values)
                 {
-                    boundObject.ForEach(binder => binder.Update());
+                    binders.ForEach(binder => binder.Update());
                 }
 
-                return ruleMap.Values.Any(binder => binder.Any(b => b.HasError));
+                return ruleMap.Values.Any(binders => binders.Any(b => b.HasError));
             }
         }
 
@@ -167,20 +167,20 @@ namespace ZenveVia.Common.Tools.Wpf.ViewModels
         public void OnLostFocus(object sender, RoutedEventArgs e)
         {
             // Only a TextBox Text binding is looked at; other controls are ignored.
-            if (e.Source is DependencyObject obj)
+            if (e.Source is DependencyObject source)
             {
-                var binding = BindingOperations.GetBinding(obj, TextBox.TextProperty);
+                var binding = BindingOperations.GetBinding(source, TextBox.TextProperty);
                 if (binding != null)
                 {
                     // The binding path must equal the property name exactly; a nested path finds
                     // no rules.
                     var name = binding.Path.Path;
-                    if (ruleMap.TryGetValue(name, out var binder))
+                    if (ruleMap.TryGetValue(name, out var binders))
                     {
                         // Touched is set before Update so rules with the OnLostFocus trigger
                         // evaluate now.
-                        binder.ForEach(x => x.Touched = true);
-                        binder.ForEach(x => x.Update());
+                        binders.ForEach(x => x.Touched = true);
+                        binders.ForEach(x => x.Update());
 
                         // Raising the change makes WPF re-read the indexer and show the new
                         // result.
@@ -222,11 +222,11 @@ namespace ZenveVia.Common.Tools.Wpf.ViewModels
         protected override void Set<T>(Expression<Func<T>> path, T value, bool forceUpdate)
         {
             var name = GetPropertyName(path);
-            if (ruleMap.TryGetValue(name, out var binder))
+            if (ruleMap.TryGetValue(name, out var binders))
             {
                 // Marked dirty before storing, so the next indexer read re-runs rules with the
                 // OnChange trigger.
-                binder.ForEach(x => x.Dirty = true);
+                binders.ForEach(x => x.Dirty = true);
             }
 
             base.Set(path, value, forceUpdate);

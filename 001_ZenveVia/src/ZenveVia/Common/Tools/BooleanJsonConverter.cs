@@ -34,8 +34,7 @@ namespace ZenveVia.Common.Tools
 
             // A fresh serializer without this converter handles any other text, so this converter
             // is not reused recursively.
-            var ser = new JsonSerializer();
-            return ser.Deserialize(reader, objectType);
+            return new JsonSerializer().Deserialize(reader, objectType);
         }
 
         /// <summary>

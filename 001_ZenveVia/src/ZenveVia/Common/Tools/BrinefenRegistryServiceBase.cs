@@ -18,11 +18,10 @@ namespace ZenveVia.Common.Tools
         /// <summary>Initializes a new instance of <see cref="BrinefenRegistryServiceBase" />.</summary>
         public BrinefenRegistryServiceBase(string productKey = null, string zenveViaKey = null, RegistryKey registryRootKey = null)
         {
-            var @is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
             // On a 64-bit OS the default path names the Wow6432Node branch directly. An explicit
             // zenveViaKey replaces both choices.
-            var str1 = @is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\ZenveVia\\" : "SOFTWARE\\ZenveVia\\";
-            ZenveViaKey = zenveViaKey ?? str1;
+            var defaultZenveViaKey = Environment.Is64BitOperatingSystem ? "SOFTWARE\\Wow6432Node\\ZenveVia\\" : "SOFTWARE\\ZenveVia\\";
+            ZenveViaKey = zenveViaKey ?? defaultZenveViaKey;
             // The product key sits under the ZenveVia key, named after the main product name,
             // unless a productKey is passed in.
             ProductKey = productKey ?? ZenveViaKey + ProductNameProvider.Instanse.MainName + "\\";
@@ -254,12 +253,12 @@ namespace ZenveVia.Common.Tools
                         {
                             using (JsonTextReader jsonTextReader = new JsonTextReader(stringReader))
                             {
-                                T obj = _serializer.Deserialize<T>(jsonTextReader);
+                                T value = _serializer.Deserialize<T>(jsonTextReader);
                                 // A stored "null" or empty JSON would deserialize to null. It is
                                 // turned into an exception so Get never returns a successful null.
-                                if (obj == null)
+                                if (value == null)
                                     throw new JsonSerializationException(); // empty serialization
-                                return obj;
+                                return value;
                             }
                         }
                     }));
@@ -272,11 +271,11 @@ namespace ZenveVia.Common.Tools
                     {
                         // A null value is not serialized. It signals removal of the stored value
                         // instead.
-                        if (v == null) return (string)null;
+                        if (v == null) return null;
 
                         using (var stringWriter = new System.IO.StringWriter())
                         {
-                            _serializer.Serialize(stringWriter, (object)v);
+                            _serializer.Serialize(stringWriter, v);
                             return stringWriter.ToString();
                         }
                     }))

@@ -239,7 +239,7 @@ namespace ZenveVia.Common.Tools
 				return true;
 			}
 
-			x = (byte)0;
+			x = 0;
 			return false;
 		}
 	}

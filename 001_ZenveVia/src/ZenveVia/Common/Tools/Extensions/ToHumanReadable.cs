@@ -98,13 +98,12 @@ public static class ToHumanReadable
     {
         // Each segment ends in a space, so segments join with no separator and the final Trim
         // removes the trailing space.
-        var output = amount switch
+        return amount switch
         {
             0 => string.Empty,
-            1 => string.Format($"{amount} {measurement} "),
-            _ => string.Format($"{amount} {measurement}s "),
+            1 => $"{amount} {measurement} ",
+            _ => $"{amount} {measurement}s ",
         };
-        return output;
     }
     
     private const int SecondsInMonth = 2_592_000;

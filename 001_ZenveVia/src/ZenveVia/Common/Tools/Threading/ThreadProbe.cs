@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.Threading;
 using CSharpFunctionalExtensions;
 
-using TimerCallback = System.Threading.TimerCallback;
-
 namespace ZenveVia.Common.Tools.Threading
 {
     /// <summary>

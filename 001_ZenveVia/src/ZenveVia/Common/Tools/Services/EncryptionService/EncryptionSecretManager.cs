@@ -43,9 +43,7 @@ public class EncryptionSecretManager(IFilesService filesService) : IEncryptionSe
         
         using var hmac = new HMACSHA256(salt);
         var prk = hmac.ComputeHash(unsafeMasterKey);
-        var key = Expand(prk, info, keySize);
-
-        return key;
+        return Expand(prk, info, keySize);
     }
 
     private byte[] GetKey()
@@ -58,8 +56,7 @@ public class EncryptionSecretManager(IFilesService filesService) : IEncryptionSe
                 CreateCryptoKeyFile();
         }
         
-        byte[] cryptoKey = DecryptBytes(filesService.ReadAllBytes(_cryptoKeyFile));
-        return cryptoKey;
+        return DecryptBytes(filesService.ReadAllBytes(_cryptoKeyFile));
     }
 
     private void CreateCryptoKeyFile()

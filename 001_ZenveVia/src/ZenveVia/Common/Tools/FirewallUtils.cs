@@ -71,8 +71,8 @@ namespace ZenveVia.Common.Tools
 
 			// "Inbound" and "Outbound" should be considered separate rules: https://docs.microsoft.com/en-us/windows/win32/wfp/using-inbound-and-outbound-rules
 
-			var inboundRuleExists = true;
-			var outboundRuleExists = true;
+			var inboundRuleMissing = true;
+			var outboundRuleMissing = true;
 
 			using (var policy = GetFirewallPolicy())
 			{
@@ -104,20 +104,20 @@ namespace ZenveVia.Common.Tools
 					switch (rule.Direction)
 					{
 						case NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN:
-							inboundRuleExists = false;
+							inboundRuleMissing = false;
 							continue;
 						case NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_OUT:
-							outboundRuleExists = false;
+							outboundRuleMissing = false;
 							continue;
 					}
 				}
 
-				if (inboundRuleExists)
+				if (inboundRuleMissing)
 				{
 					AddApplication(policy.Instance, name, executablePath, NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN);
 				}
 
-				if (outboundRuleExists)
+				if (outboundRuleMissing)
 				{
 					AddApplication(policy.Instance, name, executablePath, NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_OUT);
 				}

@@ -46,33 +46,33 @@ public static class ToHumanReadable
             // unit count.
             var months = (int)runningSeconds / SecondsInMonth;
             runningSeconds %= SecondsInMonth;
-            segments.Add(AppendTimeFormat(months, "month"));
+            segments.Add(FormatTimeSegment(months, "month"));
         }
         
         if (runningSeconds >= SecondsInDay)
         {
             var days = (int)runningSeconds / SecondsInDay;
             runningSeconds %= SecondsInDay;
-            segments.Add(AppendTimeFormat(days, "day"));
+            segments.Add(FormatTimeSegment(days, "day"));
         }
 
         if (runningSeconds >= SecondsInHour)
         {
             var hours = (int)runningSeconds / SecondsInHour;
             runningSeconds %= SecondsInHour;
-            segments.Add(AppendTimeFormat(hours, "hour"));
+            segments.Add(FormatTimeSegment(hours, "hour"));
         }
 
         if (runningSeconds >= SecondsInMinute)
         {
             var minutes = (int)runningSeconds / SecondsInMinute;
             runningSeconds %= SecondsInMinute;
-            segments.Add(AppendTimeFormat(minutes, "minute"));
+            segments.Add(FormatTimeSegment(minutes, "minute"));
         }
 
         if (runningSeconds >= 1)
         {
-            segments.Add(AppendTimeFormat((int)runningSeconds, "second"));
+            segments.Add(FormatTimeSegment((int)runningSeconds, "second"));
         }
 
 
@@ -94,7 +94,7 @@ public static class ToHumanReadable
         return readableOutput.ToString().Trim();
     }
 
-    private static string AppendTimeFormat(int amount, string measurement)
+    private static string FormatTimeSegment(int amount, string measurement)
     {
         // Each segment ends in a space, so segments join with no separator and the final Trim
         // removes the trailing space.

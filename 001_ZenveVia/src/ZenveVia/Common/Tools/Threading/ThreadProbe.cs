@@ -190,7 +190,7 @@ namespace ZenveVia.Common.Tools.Threading
         /// missing the getter yields null and the abort filter only matches a null cookie, which
         /// never happens.
         /// </summary>
-        private static Func<Thread, object> GetGetAbortReason()
+        private static Func<Thread, object> CreateAbortReasonGetter()
         {
             System.Reflection.MethodInfo getter =
                 typeof(Thread)
@@ -202,6 +202,6 @@ namespace ZenveVia.Common.Tools.Threading
             return thread => getter?.Invoke(thread, Array.Empty<object>());
         }
 
-        private static readonly Func<Thread, object> GetAbortReason = GetGetAbortReason();
+        private static readonly Func<Thread, object> GetAbortReason = CreateAbortReasonGetter();
     }
 }

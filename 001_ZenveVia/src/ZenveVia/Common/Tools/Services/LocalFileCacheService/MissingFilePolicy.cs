@@ -18,8 +18,8 @@ namespace ZenveVia.Common.Tools.Services.LocalFileCacheService
             // Check for .dat files without corresponding .meta files
             foreach (var file in files)
             {
-                var datFileName = Path.GetFileNameWithoutExtension(file.Name) + ".meta";
-                if (!File.Exists(Path.Combine(file.DirectoryName, datFileName)))
+                var metaFileName = Path.GetFileNameWithoutExtension(file.Name) + ".meta";
+                if (!File.Exists(Path.Combine(file.DirectoryName, metaFileName)))
                 {
                     filesToDelete.Add(file);
                 }

@@ -85,13 +85,13 @@ namespace ZenveVia.Common.Tools
                     // exactly since is skipped.
                     string query = $"*[System/TimeCreated[@SystemTime>'{since.ToUniversalTime():O}']]";
 
-                    using (var read = new EventLogReader(new EventLogQuery(log.Name, PathType.LogName, query)))
+                    using (var reader = new EventLogReader(new EventLogQuery(log.Name, PathType.LogName, query)))
                     {
                         EventRecord record;
                         // ReadEvent returns null once the query has no more records; a read
                         // exceeding the timeout ends up in the outer catch and fails the whole
                         // call.
-                        while ((record = read.ReadEvent(ReadEventTimeout)) != null)
+                        while ((record = reader.ReadEvent(ReadEventTimeout)) != null)
                         {
                             using (record)
                             {

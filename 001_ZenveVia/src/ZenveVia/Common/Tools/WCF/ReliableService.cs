@@ -38,7 +38,7 @@ namespace ZenveVia.Common.Tools.WCF
         /// </summary>
         protected TResult TryCall<TResult>(Func<T, TResult> lambda, int tryCount = defaultTryCount, int timeoutMilliseconds = defaultTimeoutMilliseconds)
         {
-            int localTryCount = 1;
+            int attempt = 1;
             
             while (true)
             {
@@ -56,11 +56,11 @@ namespace ZenveVia.Common.Tools.WCF
                 }
                 catch (Exception ex)
                 {
-                    Log.Warning($"WCF call is failed by {localTryCount} attempt.\n{ex.ToStringWithoutStack()}");
+                    Log.Warning($"WCF call is failed by {attempt} attempt.\n{ex.ToStringWithoutStack()}");
 
                     // A tryCount of 0 or 1 still makes one attempt and then rethrows the original
                     // exception.
-                    if (localTryCount >= tryCount)
+                    if (attempt >= tryCount)
                     {
                         throw;
                     }
@@ -80,8 +80,8 @@ namespace ZenveVia.Common.Tools.WCF
                     channel = default;
                 }
                 
-                Thread.Sleep(/* milliseconds */ localTryCount * timeoutMilliseconds);
-                localTryCount++;
+                Thread.Sleep(/* milliseconds */ attempt * timeoutMilliseconds);
+                attempt++;
             }
         }
 

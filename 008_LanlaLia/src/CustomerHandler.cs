@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using LanlaLia.Utils;
-using Jalmetec.Tools;
+using System.Linq;
+using Newtonsoft.Json;
 using PeltaVio;
 
 namespace LanlaLia
@@ -9,78 +9,96 @@ namespace LanlaLia
     public static class CustomerHandler
     {
         /// <summary>
-        /// Returns null instead of throwing if the list or an item is null.
+        /// Returns all customer names from input list
         /// </summary>
         public static List<string> get_customer_names(List<Customer> list)
         {
             try
             {
-                var list2 = new List<string>();
-                foreach (var item in list)
+                List<string> customer_list = new List<string>();
+
+                foreach (Customer customer in list)
                 {
-                    list2.Add(item.name);
+                    customer_list.Add(customer.name);
                 }
-                return list2;
+
+                return customer_list;
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                DebugHandler.Write("Getting customer nanmes: " + ex.Message, DebugType.ERROR);
-                return null!;
+                DebugHandler.write_debug(
+                    "Getting customer nanmes: " + e.Message, DebugType.ERROR
+                    );
+                // Returning null rather than an empty list means callers must check for null.
+                return null;
             }
+                      
         }
 
+        /// <summary>
+        /// Returns customer id from input list based on name parameter.
+        /// If customer not found returns -1;
+        /// </summary>
         public static int get_id_from_name(List<Customer> list, string name)
         {
             try
             {
-                var result = -1;
-                // First match wins when names differ only by case; a null name in the list throws
-                // and gives -1.
-                var customer = list.Find(x => x.name.Equals(name, StringComparison.OrdinalIgnoreCase));
+                int id = -1;
+                // Matching ignores case, and Find returns the first match, so with duplicate names
+                // only the earliest id is returned.
+                Customer customer = list.Find(x => x.name.Equals(name, StringComparison.OrdinalIgnoreCase));
                 if (customer != null)
-                    result = customer.id;
-
-                return result;
+                {
+                    id = customer.id;
+                }
+                return id;
             }
-            catch (Exception ex)
+            catch (Exception e)            
             {
-                DebugHandler.Write("Getting customer nanmes: " + ex.Message, DebugType.ERROR);
+                DebugHandler.write_debug(
+                   "Getting customer nanmes: " + e.Message, DebugType.ERROR
+                   );
+                // Errors and a missing name both give -1, so callers cannot tell them apart.
                 return -1;
             }
         }
 
-        /// <summary>
-        /// Returns the customers gathered over all pages, or null on any failure.
-        /// </summary>
-        public static List<Customer> get_customers(InstallationConfig installationConfig)
+        public static List<Customer> get_customers(LanlaLia.Utils.InstallationConfig installationConfig)
         {
             try
             {
-                var list = new List<Customer>();
-                var finished = false;
-                var offset = 0;
+                List<Customer> customer_list = new List<Customer>();
+                bool finished = false;
+                int offset = 0;
 
-                var call = $"{installationConfig.Url}/device_api/customers_for_creation?shop_api_key={installationConfig.ApiKey}";
-
+                string url = installationConfig.Url + "/device_api/customers_for_creation?shop_api_key=" + installationConfig.ApiKey;
                 while (!finished)
                 {
-                    // Each pass asks for its own page: the offset goes on a fresh copy of the query.
-                    WebSync.http_get($"{call}&offset={offset}");
-                    var customers = WebSync.readToken("customers");
-                    // A missing "finished" token is read as "true", which stops the loop after
-                    // that page.
-                    finished = Convert.ToBoolean(WebSync.readToken("finished", "true"));
-                    var temp = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Customer>>(customers);
-                    list.AddRange(temp);
-                    // The offset advances by a fixed 100 per page.
-                    offset = offset + 100;
+                    string page_url = url + "&offset=" + offset;
+                    WebSync.http_get(page_url, "");
+                    string customer_data = WebSync.readToken("customers");
+                    //check finished status. finished defaults to true on parse fail
+                    finished = Convert.ToBoolean(
+                        WebSync.readToken("finished", "true"));
+
+                    // Any exception in a later page discards the pages already gathered, because
+                    // the whole call then returns null.
+                    List<Customer> temp_customers = JsonConvert.DeserializeObject<List<Customer>>(customer_data);
+                    customer_list.AddRange(temp_customers);
+
+                    // The offset steps by a fixed 100 per page, assuming the service returns pages
+                    // of that size; the loop ends only when the response reports finished.
+                    offset += 100;
                 }
-                return list;
+
+                return customer_list; 
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                DebugHandler.Write("Getting customer list: " + ex.Message, DebugType.ERROR);
-                return null!;
+                DebugHandler.write_debug(
+                "Getting customer list: " + e.Message, DebugType.ERROR
+                );
+                return null;
             }
         }
     }

@@ -55,7 +55,7 @@ namespace PeltaVio
             try
             {
                 DebugHandler.print_section("Windows Patch Management", true);
-                DebugHandler.dump_object((object)settings, "WPM Settings");
+                DebugHandler.dump_object(settings, "WPM Settings");
                 if (ProductNameProvider.Instanse.Name == "Brinefen")
                 {
                     if (!brinefenOption.NoopWindowsUpdates.HasValue)
@@ -90,9 +90,9 @@ namespace PeltaVio
         {
             try
             {
-                DebugHandler.dump_object((object)status, "WPM Status");
+                DebugHandler.dump_object(status, "WPM Status");
                 WebSync.http_put(url_path + "/device_api/device",
-                    JsonConvert.SerializeObject((object)status));
+                    JsonConvert.SerializeObject(status));
             }
             catch (Exception ex)
             {
@@ -105,7 +105,7 @@ namespace PeltaVio
         {
             DebugHandler.Write("Checking if update service is enabled...",
                 DebugType.Info);
-            string str = "wu_unknown";
+            string status = "wu_unknown";
             try
             {
                 AutomaticUpdatesClass automaticUpdatesClass = new AutomaticUpdatesClass();
@@ -118,7 +118,7 @@ namespace PeltaVio
                 DebugHandler.Write("required" + automaticUpdatesClass.Settings.Required.ToString(),
                     DebugType.Info);
                 DebugHandler.Write("", DebugType.Info);
-                str = !automaticUpdatesClass.ServiceEnabled ||
+                status = !automaticUpdatesClass.ServiceEnabled ||
                     automaticUpdatesClass.Settings.NotificationLevel !=
                       AutomaticUpdatesNotificationLevel.aunlScheduledInstallation ?
                     "wu_off" : "wu_on";
@@ -128,17 +128,17 @@ namespace PeltaVio
                 DebugHandler.Write("Checking if update is enabled: " +
                     ex.Message, DebugType.ERROR);
             }
-            return str;
+            return status;
         }
 
         private static JObject get_update_schedule()
         {
             DebugHandler.Write("Checking update schedule...", DebugType.Info);
             JObject jobject = new JObject();
-            int num1 = 0;
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
+            int scheduledDay = 0;
+            int scheduledHour = 0;
+            int activeHoursStart = 0;
+            int activeHoursEnd = 0;
             try
             {
                 AutomaticUpdatesClass automaticUpdatesClass = new AutomaticUpdatesClass();
@@ -147,18 +147,18 @@ namespace PeltaVio
                 DebugHandler.Write("schedule time: " + automaticUpdatesClass.Settings
                     .ScheduledInstallationTime.ToString( ), DebugType.Info);
                 DebugHandler.Write("", DebugType.Info);
-                num1 = (int)automaticUpdatesClass.Settings.ScheduledInstallationDay;
-                num2 = automaticUpdatesClass.Settings.ScheduledInstallationTime;
+                scheduledDay = (int)automaticUpdatesClass.Settings.ScheduledInstallationDay;
+                scheduledHour = automaticUpdatesClass.Settings.ScheduledInstallationTime;
                 if (OperatingSystem.check() == OperatingSystem.Windows.Ten)
                 {
                     using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\WindowsUpdate\\UX\\Settings");
                     if (registryKey != null)
                     {
                         DebugHandler.Write("Active hours schedule", DebugType.Info);
-                        num3 = Convert.ToInt32(registryKey.GetValue("ActiveHoursStart") ??
-                            (object)"8");
-                        num4 = Convert.ToInt32(registryKey.GetValue("ActiveHoursEnd") ??
-                            (object)"20");
+                        activeHoursStart = Convert.ToInt32(registryKey.GetValue("ActiveHoursStart") ??
+                            "8");
+                        activeHoursEnd = Convert.ToInt32(registryKey.GetValue("ActiveHoursEnd") ??
+                            "20");
                     }
                 }
             }
@@ -167,18 +167,18 @@ namespace PeltaVio
                 DebugHandler.Write("Getting Windows Update schedule: " +
                     ex.Message, DebugType.ERROR);
             }
-            jobject["day"] = (JToken)num1;
-            jobject["hour"] = (JToken)num2;
-            jobject["active_end"] = (JToken)num4;
-            jobject["active_start"] = (JToken)num3;
+            jobject["day"] = scheduledDay;
+            jobject["hour"] = scheduledHour;
+            jobject["active_end"] = activeHoursEnd;
+            jobject["active_start"] = activeHoursStart;
             return jobject;
         }
 
         private static JObject get_available_updates()
         {
             JObject jobject = new JObject();
-            int num1 = 0;
-            int num2 = 0;
+            int requiredCount = 0;
+            int optionalCount = 0;
             try
             {
                 DebugHandler.Write("Searching for available updates...",
@@ -210,9 +210,9 @@ namespace PeltaVio
                             DebugHandler.Write("", DebugType.Info);
                             DebugHandler.Write("", DebugType.Info);
                             if (update.IsMandatory)
-                                ++num1;
+                                ++requiredCount;
                             else
-                                ++num2;
+                                ++optionalCount;
                         }
                     }
                 }
@@ -221,16 +221,16 @@ namespace PeltaVio
             {
                 Log.Error(ex, "Getting available windows updates");
             }
-            jobject["required"] = (JToken)num1;
-            jobject["optional"] = (JToken)num2;
+            jobject["required"] = requiredCount;
+            jobject["optional"] = optionalCount;
             return jobject;
         }
 
         private static JObject get_recent_windows_updates()
         {
             JObject jobject = new JObject();
-            int num1 = 0;
-            long num2 = 0;
+            int latestDayCount = 0;
+            long latestTimestamp = 0;
             try
             {
                 List<DateTime> dateTimeList = new List<DateTime>();
@@ -243,16 +243,16 @@ namespace PeltaVio
                     foreach (IUpdateHistoryEntry date in updateSearcher.QueryHistory(0,
                         totalHistoryCount))
                         dateTimeList.Add(date.Date);
-                    dateTimeList.Sort(( Comparison<DateTime> )((a, b) => b.CompareTo(a)));
+                    dateTimeList.Sort(((a, b) => b.CompareTo(a)));
                     DateTime d = dateTimeList.First();
                     foreach (DateTime dateTime in dateTimeList)
                     {
                         if (dateTime.Date.Equals(d.Date))
-                            ++num1;
+                            ++latestDayCount;
                     }
-                    DateTime dateTime1 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind
+                    DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind
                         .Utc);
-                    num2 = Convert.ToInt32((d.ToUniversalTime() - dateTime1)
+                    latestTimestamp = Convert.ToInt32((d.ToUniversalTime() - unixEpoch)
                         .TotalSeconds);
                 }
             }
@@ -266,14 +266,14 @@ namespace PeltaVio
                 DebugHandler.Write("Getting recent windows updates: " +
                     ex.ToString(), DebugType.ERROR);
             }
-            jobject["count"] = (JToken)num1;
-            jobject["timestamp"] = (JToken)num2;
+            jobject["count"] = latestDayCount;
+            jobject["timestamp"] = latestTimestamp;
             return jobject;
         }
 
         private static CSharpFunctionalExtensions.Result DisableWindowsUpdates()
         {
-            return ResultExt.TryAction(( Action )(() =>
+            return ResultExt.TryAction(() =>
             {
                 Log.Debug("Disabling automatic windows updates...");
                 new AutomaticUpdatesClass() { Settings = {
@@ -281,7 +281,7 @@ namespace PeltaVio
                     AutomaticUpdatesNotificationLevel.aunlDisabled
                 } }.Settings.Save();
                 Log.Information("Automatic windows updates disabled");
-            }), true, "DisableWindowsUpdates");
+            }, true, "DisableWindowsUpdates");
         }
 
         private static void enable_windows_updates()
@@ -357,16 +357,16 @@ namespace PeltaVio
                 if (registryKey == null)
                     return;
                 DebugHandler.Write("Old Schedule...", DebugType.Info);
-                string str1 = (registryKey.GetValue("ActiveHoursStart") ??
+                string oldStart = (registryKey.GetValue("ActiveHoursStart") ??
                     ("Not Found")).ToString();
-                string str2 = (registryKey.GetValue("ActiveHoursEnd") ??
+                string oldEnd = (registryKey.GetValue("ActiveHoursEnd") ??
                     ("Not Found")).ToString();
-                DebugHandler.Write("Start: " + str1, DebugType.Info);
-                DebugHandler.Write("End: " + str2, DebugType.Info);
+                DebugHandler.Write("Start: " + oldStart, DebugType.Info);
+                DebugHandler.Write("End: " + oldEnd, DebugType.Info);
                 DebugHandler.Write("", DebugType.Info);
-                registryKey.SetValue("ActiveHoursStart", ( object )start.ToString(),
+                registryKey.SetValue("ActiveHoursStart", start.ToString(),
                     RegistryValueKind.DWord);
-                registryKey.SetValue("ActiveHoursEnd", ( object )stop.ToString(),
+                registryKey.SetValue("ActiveHoursEnd", stop.ToString(),
                     RegistryValueKind.DWord);
                 DebugHandler.Write("New Schedule...", DebugType.Info);
                 DebugHandler.Write("Start: " + start.ToString(), DebugType.Info);

@@ -92,7 +92,7 @@ namespace Jalmetec.Uninstaller
                 resolver?.MavHandlerLazy.Value);
         }
 
-        private static FluentCommandLineParser<UninstallOptions> ParseArgs(string[] args, out ICommandLineParserResult r)
+        private static FluentCommandLineParser<UninstallOptions> ParseArgs(string[] args, out ICommandLineParserResult parseResult)
         {
             var parser = new FluentCommandLineParser<UninstallOptions>();
 
@@ -112,7 +112,7 @@ namespace Jalmetec.Uninstaller
 
             parser.SetupHelp("h", "help").Callback(text => Console.WriteLine(text));
 
-            r = parser.Parse(args);
+            parseResult = parser.Parse(args);
 
             return parser;
         }

@@ -29,13 +29,13 @@ namespace Jalmetec.App
     {
         public static System.IO.Stream GetFallbackIconFromResources()
         {
-            var ns = typeof(Program).Assembly;
+            var assembly = typeof(Program).Assembly;
             // Only the main product name "Brinefen" gets its own icon. Every other name falls back
             // to the jalmetec icon.
             var iconResourceName = ProductNameProvider.Instanse.MainName == @"Brinefen"
                 ? @"Jalmetec.App.Images.brinefen-logo.ico"
                 : @"Jalmetec.App.Images.jalmetec-logo.ico";
-            var stream = ns.GetManifestResourceStream(iconResourceName);
+            var stream = assembly.GetManifestResourceStream(iconResourceName);
 
             // A missing resource is logged, and null is still returned to the caller.
             if (stream == null)

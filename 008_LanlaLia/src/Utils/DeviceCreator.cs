@@ -64,7 +64,7 @@ namespace LanlaLia.Utils
 
                 var customerName = installationConfig.CustomerId > 0 ? null : installationConfig.CustomerName;
 
-                var r = new CreateDeviceRequest
+                var request = new CreateDeviceRequest
                 {
                     customer_name = customerName,
                     shop_api_key = installationConfig.ApiKey,
@@ -80,7 +80,7 @@ namespace LanlaLia.Utils
                 using var timeoutToken = new CancellationTokenSource(TimeSpan.FromSeconds(100));
 
                 var createDeviceResponse = await baseUrlToUse.AppendPathSegment("/device_api/device")
-                    .PostJsonAsync(r, timeoutToken.Token).ReceiveJson<CreateDeviceResponse>().ConfigureAwait(false);
+                    .PostJsonAsync(request, timeoutToken.Token).ReceiveJson<CreateDeviceResponse>().ConfigureAwait(false);
 
                 Log.Information("Create-Device response: {@response}", createDeviceResponse);
 

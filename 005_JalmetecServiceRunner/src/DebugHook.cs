@@ -46,7 +46,7 @@ namespace Jalmetec.Service.Runner
 
         private void WaitDebugger()
         {
-            var sw = Stopwatch.StartNew();
+            var stopwatch = Stopwatch.StartNew();
 
             do
             {
@@ -58,7 +58,7 @@ namespace Jalmetec.Service.Runner
 
                 Thread.Sleep(100);
             }
-            while (sw.Elapsed < _attachTimeout);
+            while (stopwatch.Elapsed < _attachTimeout);
         }
     }
 }

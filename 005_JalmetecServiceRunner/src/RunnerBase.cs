@@ -193,8 +193,8 @@ namespace Jalmetec.Service.Runner
 
         string GetXmlHash(XDocument doc)
         {
-            string s = doc.ToString(SaveOptions.DisableFormatting);
-            byte[] bytes = Encoding.UTF8.GetBytes(s);
+            string xml = doc.ToString(SaveOptions.DisableFormatting);
+            byte[] bytes = Encoding.UTF8.GetBytes(xml);
 
             using (var sha = SHA256.Create())
             {

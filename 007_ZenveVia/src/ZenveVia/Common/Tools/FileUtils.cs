@@ -239,8 +239,7 @@ namespace ZenveVia.Common.Tools
 
 		public static bool PathStringsEqual(string path1, string path2)
 		{
-			var result = string.Equals(path1, path2, StringComparison.OrdinalIgnoreCase);
-			return result;
+			return string.Equals(path1, path2, StringComparison.OrdinalIgnoreCase);
 		}
 
 		/// <summary>

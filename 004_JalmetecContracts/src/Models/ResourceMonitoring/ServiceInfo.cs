@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Jalmetec.Contracts.Utilities;
 
 namespace Jalmetec.Contracts.Models.ResourceMonitoring {
   [DataContract]public class ServiceInfo {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Jalmetec.Contracts.Models.Attributes;
 
 namespace Jalmetec.Contracts.Models.Snmp{
   [DataContract]

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Jalmetec.Contracts.Models.Attributes;
 using Newtonsoft.Json;
 
 namespace Jalmetec.Contracts.Models.Snmp {

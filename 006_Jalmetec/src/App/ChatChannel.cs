@@ -1,7 +1,6 @@
 using Flurl.Http;
 using Jalmetec.Contracts.Models;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Phoenix;
 using Serilog;
 using System;
@@ -258,7 +257,7 @@ namespace Jalmetec.App
         {
             try
             {
-                var incomingMessage = ((JToken)message.payload).ToObject<ChatMessage>();
+                var incomingMessage = message.payload.ToObject<ChatMessage>();
                 MessageReceived?.Invoke(this, new MessageRecievedEventArgs<ChatMessage>(incomingMessage));
                 Log.Debug("{chatChannel} processed incoming message from {chatUrl}/account:asset:{accountId}:{assetId} on interaction {interactionId}.", nameof(ChatChannel), _chatUrl, _accountId, _assetId, _interactionId);
             }
@@ -272,7 +271,7 @@ namespace Jalmetec.App
         {
             try
             {
-                var typingNotification = ((JToken)message.payload).ToObject<ChatTypingNotice>();
+                var typingNotification = message.payload.ToObject<ChatTypingNotice>();
                 TypingNoticeReceived?.Invoke(this, new MessageRecievedEventArgs<ChatTypingNotice>(typingNotification));
             }
             catch (Exception e)

@@ -40,7 +40,7 @@ namespace Jalmetec.App
             // A missing resource is logged, and null is still returned to the caller.
             if (stream == null)
             {
-                Log.Error("Can't find {iconResourceName} in {assembly}", iconResourceName, ns.FullName);
+                Log.Error("Can't find {iconResourceName} in {assembly}", iconResourceName, assembly.FullName);
             }
 
             return stream;

@@ -37,9 +37,9 @@ namespace LanlaLia
 				string semverVersion = fullVersion.ToString(3);
 
 				// The command line is masked before logging because it can hold the license key.
-				string args2 = CommandLine.Mask(Environment.CommandLine);
+				string maskedCommandLine = CommandLine.Mask(Environment.CommandLine);
 				Log.Debug("============================");
-				Log.Information("Starting Brinefen Installer, version {fullVersion}, args: '{args}'", fullVersion, args2);
+				Log.Information("Starting Brinefen Installer, version {fullVersion}, args: '{args}'", fullVersion, maskedCommandLine);
 				Log.Debug("============================\n");
 
 				// Process command line

@@ -126,10 +126,10 @@ public static class RemoteAppHandler
                     string fileName = Path.GetFileName(fileUri.LocalPath);
                     string localPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
 
-                    var parms = ParseQueryArgs(fileUri.Query);
+                    var queryArgs = ParseQueryArgs(fileUri.Query);
                     if (fileName.EndsWith(".ps1", StringComparison.OrdinalIgnoreCase))
                     {
-                        var psArgs = parms.Select(t => $" {QuoteArgument("-" + t.Key)} {QuoteArgument(t.Value ?? "")}").StringConcat();
+                        var psArgs = queryArgs.Select(t => $" {QuoteArgument("-" + t.Key)} {QuoteArgument(t.Value ?? "")}").StringConcat();
                         using (Process cmdProc = Process.Start(new ProcessStartInfo
                                {
                                    FileName = "powershell.exe",
@@ -150,19 +150,19 @@ public static class RemoteAppHandler
 
                     break;
                 case "mail":
-                    var obj = JObject.Parse(app.Application);
-                    var email = (string)obj["email"];
-                    var subject = (string)obj["subject"];
+                    var mail = JObject.Parse(app.Application);
+                    var email = (string)mail["email"];
+                    var subject = (string)mail["subject"];
 
                     Process.Start($"mailto:{email}?subject={Uri.EscapeDataString(subject ?? "")}");
                     break;
 
                 case "cmd":
-                    string[] cmd = app.Application.Split('&');
-                    foreach (var c in cmd)
+                    string[] commands = app.Application.Split('&');
+                    foreach (var command in commands)
                     {
                         ProcessStartInfo startInfo = new ProcessStartInfo("cmd.exe");
-                        startInfo.Arguments = $"/C {c}";
+                        startInfo.Arguments = $"/C {command}";
                         startInfo.CreateNoWindow = true;
                         startInfo.UseShellExecute = false;
                         using (Process proc = Process.Start(startInfo))
